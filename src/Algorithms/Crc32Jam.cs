@@ -19,6 +19,15 @@ namespace Rennetix.Algorithms
         public static byte[] Compute(byte[] buffer)
         {
             var values = new uint[256];
+            // The reflected CRC-32 table: each entry is its index shifted right eight times,
+            // xoring 0xEDB88320 whenever the low bit is set.
+            for (uint i = 0; i <= 255; i++)
+            {
+                var entry = i;
+                for (var j = 0; j <= 7; j++)
+                    entry = (entry & 1) != 0 ? entry >> 1 ^ 0xEDB88320 : entry >> 1;
+                values[i] = entry;
+            }
             // With no final xor, an empty buffer returns FF FF FF FF. A null buffer throws in the
             // loop.
             var crc = uint.MaxValue;

@@ -207,7 +207,7 @@ namespace Rennetix.GPDPackage
         /// <returns></returns>
         public uint GetGamerscore()
         {
-            var entry = GetSetting(IDs.GCardCredit, DataTypes.Context);
+            var entry = GetSetting(IDs.GCardCredit);
             // A missing credit setting reads as 0.
             return entry == null ? 0 : Convert.ToUInt32(entry.vars.Data);
         }

@@ -142,7 +142,7 @@ namespace Rennetix.GPDPackage
                         break;
                     case DataTypes.Int32:
                         {
-                            IO.WriteInt32((int)Data);
+                            IO.WriteInt32(Convert.ToInt32(Data));
                             IO.WriteInt32(0);
                         }
                         break;
@@ -1034,7 +1034,7 @@ namespace Rennetix.GPDPackage
         /// <returns>Whether or not the action was successful</returns>
         public bool UpdateGS()
         {
-            return SetTotalGS(TotalGS()) && SetTotalArchieved(TotalUnlockedAchievements());
+            return SetTotalGS(TotalUnlockedGS()) && SetTotalArchieved(TotalUnlockedAchievements());
         }
 
         #region Sync Stuff

@@ -147,9 +147,9 @@ namespace Rennetix.GPDPackage
                 _XIO.IO.Position = position;
                 _XIO.IO.Flush();
 
-                // Settings sync under 3 and titles under 4. SyncType.False skips the sync record
+                // Settings sync under 3 and titles under 4. SyncType.None skips the sync record
                 // but still rewrites the table.
-                if (type != SyncType.False) { return _XIO.UpdateSync(3, (int)ID, type)&& _XIO.UpdateXDBF(); }
+                if (type != SyncType.None) { return _XIO.UpdateSync(3, (int)ID, type)&& _XIO.UpdateXDBF(); }
                 else { return _XIO.UpdateXDBF(); }
             }
             catch (Exception)

@@ -3,7 +3,7 @@ using Rennetix.IOPackage;
 
 namespace Rennetix.GPDPackage
 {
-    public enum Flags : uint
+    public enum TitleFlags : uint
     {
         none = 0u, 
         HiddenFromGamesExplorer = 4u
@@ -19,7 +19,7 @@ namespace Rennetix.GPDPackage
             public sbyte AvatarAssetsMax;
             public sbyte FemaleAvatarAssetsEarned;
             public sbyte FemaleAvatarAssetsMax;
-            public Flags Flag;
+            public TitleFlags Flag;
             public int GameScoreTotal;
             public int GameScoreUnlocked;
             public DateTime LastPlayed;
@@ -52,7 +52,7 @@ namespace Rennetix.GPDPackage
             _Info.MaleAvatarAssetsMax = _XIO.IO.ReadInt8();
             _Info.FemaleAvatarAssetsEarned = _XIO.IO.ReadInt8();
             _Info.FemaleAvatarAssetsMax = _XIO.IO.ReadInt8();
-            _Info.Flag = (Flags)_XIO.IO.ReadUInt32();
+            _Info.Flag = (TitleFlags)_XIO.IO.ReadUInt32();
             _Info.LastPlayed = DateTime.FromFileTime(_XIO.IO.ReadInt64());
             var strLength = 0;
             long pos = _XIO.IO.Position;

@@ -673,6 +673,7 @@ namespace Rennetix.IOPackage
                 Array.Reverse(Temparray);
             }
 
+            Position = Destinationindex;
             Write(Temparray, 0, length);
             Temparray = null;
         }

@@ -659,7 +659,7 @@ namespace Rennetix.IOPackage {
         /// <returns></returns>
         public ulong ReadUInt56(bool isBigEndian) {
             try {
-                return IsoFunctions.ByteArrayToUInt40(ReadBytes(7, isBigEndian));
+                return IsoFunctions.ByteArrayToUInt56(ReadBytes(7, isBigEndian));
             } catch(Exception ex) {
                 throw new Exception(ex.Message);
             }
@@ -1349,7 +1349,7 @@ namespace Rennetix.IOPackage {
         /// <returns></returns>
         public ulong PeekUInt56(bool isBigEndian) {
             try {
-                return IsoFunctions.ByteArrayToUInt40(PeekBytes(7, isBigEndian));
+                return IsoFunctions.ByteArrayToUInt56(PeekBytes(7, isBigEndian));
             } catch(Exception ex) {
                 throw new Exception(ex.Message);
             }
