@@ -810,22 +810,26 @@ namespace Rennetix.IOPackage
 
         public void WriteInt24(int Value)
         {
-            WriteBytes(Int24ToBytes(Value), xCurrenEndian);
+            WriteInt24(Value, xCurrenEndian);
         }
 
         public void WriteUInt24(uint Value)
         {
-            WriteBytes(Int24ToBytes((int)Value), xCurrenEndian);
+            WriteInt24((int)Value, xCurrenEndian);
         }
 
         public void WriteInt24(int Value, EndianType Endian)
         {
-            WriteBytes(Int24ToBytes(Value), Endian);
+            // Int24ToBytes puts the most significant byte first, while WriteBytes takes
+            // BitConverter's order, least significant first, as the other typed writes pass it.
+            byte[] Bytes = Int24ToBytes(Value);
+            Array.Reverse(Bytes);
+            WriteBytes(Bytes, Endian);
         }
 
         public void WriteUInt24(uint Value, EndianType Endian)
         {
-            WriteBytes(Int24ToBytes((int)Value), Endian);
+            WriteInt24((int)Value, Endian);
         }
 
         public void WriteInt32(int Value)

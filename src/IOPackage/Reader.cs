@@ -488,9 +488,9 @@ namespace Rennetix.IOPackage {
             }
 
             // length counts bytes, not characters. A Unicode string of 4 characters needs length
-            // 8. The reader-wide IsBigEndian setting is used here, so there is no per-call byte
-            // order.
-            byte[] data = ReadBytes(length, _isBigEndian);
+            // 8. The bytes are taken in stored order; the reader-wide IsBigEndian setting picks
+            // the decoder, so there is no per-call byte order.
+            byte[] data = ReadBytes(length, true);
 
             // For Unicode, the big- or little-endian UTF-16 decoder is chosen from IsBigEndian.
             // Any other defined StringType is decoded as ASCII.
@@ -1182,7 +1182,7 @@ namespace Rennetix.IOPackage {
 
             // Uses the same length and end rules as ReadString. PeekBytes puts the position back,
             // so repeated calls return the same text.
-            byte[] data = PeekBytes(length, _isBigEndian);
+            byte[] data = PeekBytes(length, true);
 
             if(stringType == StringType.Unicode) {
                 if(IsBigEndian) {
