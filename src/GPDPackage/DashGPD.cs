@@ -146,6 +146,7 @@ namespace Rennetix.GPDPackage
                 // Replaces the title ID of an existing record in place; no space is allocated and
                 // the name is not rewritten.
                 GPDStorage[TitleIndex]._ID = xTitleID;
+                GPDStorage[TitleIndex]._Info.TitleID = xTitleID;
                 return GPDStorage[TitleIndex].Update();
             }
             catch

@@ -169,7 +169,7 @@ namespace Rennetix.GPDPackage
                             string toWrite = Convert.ToString(Data);
                             IO.WriteInt32((Size - 24));
                             IO.WriteBytes(new byte[4]);
-                            IO.WriteString(toWrite, StringType.Unicode, toWrite.Length);
+                            IO.WriteString(toWrite, StringType.Unicode, toWrite.Length + 1);
 
                         }
                         break;

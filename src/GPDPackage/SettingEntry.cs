@@ -141,7 +141,7 @@ namespace Rennetix.GPDPackage
                         // Byte count including the terminator: "abc" gives (3 + 1) * 2 = 8.
                         _XIO.IO.WriteUInt32(Convert.ToUInt32((Convert.ToString(vars.Data).Length + 1) * 2));
                         _XIO.IO.WriteUInt32(vars.Unknown2);
-                        _XIO.IO.WriteString(Convert.ToString(vars.Data), StringType.Unicode, vars.Data.ToString().Length);
+                        _XIO.IO.WriteString(Convert.ToString(vars.Data), StringType.Unicode, vars.Data.ToString().Length + 1);
                         break;
                 }
                 _XIO.IO.Position = position;
