@@ -107,15 +107,16 @@ namespace Rennetix.GPDPackage
 
                 if (settingExists != -1 && !AutomaticOverwrite)
                     return false;
-                else if (settingExists != -1)
+
+                DataTypes Type = DataTypes.Null; int Size = GetxSettingsize(Data, ref Type);
+                if (Type == DataTypes.Null) return false;
+
+                if (settingExists != -1)
                 {
                     xFreeSpaceEntries.Add(new FreeSpaceEntry((Entry)xSettings[settingExists]));
                     FreeSort();
                     xSettings.RemoveAt(settingExists);
                 }
-
-                DataTypes Type = DataTypes.Null; int Size = GetxSettingsize(Data, ref Type);
-                if (Type == DataTypes.Null) return false;
                 int Offset = AllocateData(Size);
                 if (Offset == -1) return false;
                 
@@ -801,6 +802,8 @@ namespace Rennetix.GPDPackage
 
             xEntry.AddRange(SortID(xStrings.ToArray()));
 
+            xEntry.AddRange(SortID(xavatarAwards.ToArray()));
+
             return xEntry;
         }
         
@@ -1085,7 +1088,10 @@ namespace Rennetix.GPDPackage
                     int offset = AllocateData(Size);
                     if (offset == -1) return false;
 
-                    NewSyncList = new SyncList(new Entry(NS, 4294967296, (uint)offset, (uint)Size, this));
+                    // The list's bytes are taken now, so the sync data cannot be given the same offset.
+                    IO.Position = offset + HeaderSize;
+                    IO.WriteBytes(new byte[Size]);
+                    NewSyncList = new SyncList(new List<SyncList.Vars>(), new Entry(NS, 4294967296, (uint)offset, (uint)Size, this));
                     if (NS == 1)
                     {
                         for (int i = 0; i <= xAchievements.Count - 1; i++)
@@ -1101,7 +1107,7 @@ namespace Rennetix.GPDPackage
                     int offset = AllocateData(24);
                     if (offset == -1) return false;
 
-                    NewSyncData = new SyncData(new Entry(NS, 0x200000000, (uint)offset, (uint)24, this));
+                    NewSyncData = new SyncData(1, 0, 0, new Entry(NS, 0x200000000, (uint)offset, (uint)24, this));
                     if (NS == 1)
                     {
                         NewSyncData.LastSyncID = 0;

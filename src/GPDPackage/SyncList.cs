@@ -77,11 +77,11 @@ namespace Rennetix.GPDPackage
                 _XIO.IO.Position = position;
                 _XIO.IO.Flush();
 
-                // Compares against the old Length, so _Length must be updated only after this
-                // line. The table is rewritten only when the entry moved.
-                if (DataLength > Length) _XIO.UpdateXDBF();
-
+                // The table is rewritten only when the entry moved, which the old Length tells;
+                // the table written must already hold the new length.
+                bool moved = DataLength > Length;
                 _Length = (uint)DataLength;
+                if (moved) _XIO.UpdateXDBF();
                 return true;
             }
             catch

@@ -273,7 +273,8 @@ namespace Rennetix.IOPackage
 
         public string ReadString(StringType Stringtype, int Length, EndianType Endian)
         {
-            return BytesToString(ReadBytes(Length, Endian), Stringtype);
+            // Text is read in stored order; BytesToString picks UTF-16's byte order.
+            return BytesToString(ReadBytes(Length, EndianType.Little), Stringtype);
         }
 
         public string ReadString(StringType Stringtype, int Length)
@@ -634,7 +635,7 @@ namespace Rennetix.IOPackage
 
         public string PeekString(StringType Stringtype, int Length, EndianType Endian)
         {
-            return BytesToString(PeekBytes(Length, Endian), Stringtype);
+            return BytesToString(PeekBytes(Length, EndianType.Little), Stringtype);
         }
 
         public string PeekString(StringType Stringtype, int Length)
@@ -894,12 +895,13 @@ namespace Rennetix.IOPackage
 
         public void WriteString(string value, StringType Type)
         {
-            WriteBytes(StringToBytes(value, Type), xCurrenEndian);
+            WriteString(value, Type, xCurrenEndian);
         }
 
         public void WriteString(string value, StringType Type, EndianType Endian)
         {
-            WriteBytes(StringToBytes(value, Type), Endian);
+            // Text is written in stored order; StringToBytes picks UTF-16's byte order.
+            WriteBytes(StringToBytes(value, Type), EndianType.Little);
         }
 
         public void WriteNull(int count)

@@ -99,6 +99,7 @@ namespace Rennetix.Tests
             Assert.Equal(45, edited.TitleInfo.GameScoreUnlocked);
             Assert.Equal(0x4D530099UL, edited.ID);
             Assert.Null(dash.GetGPDTitle(OtherTitleId));
+            Assert.Equal(new long[] {OtherTitleId, 0x4D530099}, dash.xSyncList.Single(s => s.XNameSpace == 4).XSyncList.Select(v => v._EntryID));
             dash.Close();
             File.Delete(path);
         }

@@ -102,6 +102,7 @@ namespace Rennetix.Tests
             Assert.True(gpd.AddSetting(IDs.GCardUserBio, "Bio text", false, SyncType.None));
             Assert.True(gpd.AddSetting(IDs.TitleSpecific2, new byte[] {9, 8, 7, 6}, false, SyncType.None));
             Assert.True(gpd.AddSetting(IDs.GCardRegion, 7u, false, SyncType.Server));
+            Assert.False(gpd.AddSetting(IDs.TitleSpecific1, (short)4, true, SyncType.None));
             Assert.True(gpd.DeleteSetting(IDs.GCardMotto));
             gpd.Close();
 
@@ -111,6 +112,7 @@ namespace Rennetix.Tests
             Assert.Equal(new byte[] {9, 8, 7, 6}, gpd.GetSetting(IDs.TitleSpecific2).Data);
             Assert.Equal(7, gpd.GetSetting(IDs.GCardRegion, DataTypes.Int32).Data);
             Assert.Null(gpd.GetSetting(IDs.GCardMotto));
+            Assert.Equal(new byte[] {1, 2, 3}, gpd.GetSetting(IDs.TitleSpecific1).Data);
             Assert.Equal(5, gpd.Settings.Length);
             gpd.Close();
             File.Delete(path);
@@ -171,6 +173,32 @@ namespace Rennetix.Tests
             SyncData achievementSync = gpd.SyncData.Single(s => s.XNameSpace == 1);
             Assert.Equal(0UL, achievementSync.LastSyncID);
             Assert.Equal("Test Game", gpd.GetStringByID(IDs.TitleInformation));
+        }
+
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void CreatesMissingSettingsSyncListAndData(bool erased)
+        {
+            var list = new List<byte>(erased ? GameGpd() : Gpd(8, 4, Entry(5, 0x8000, new BigEndianWriter().Text("Test Game").ToArray())));
+            var gpd = new GPD(list, GameTitleId);
+            if (erased) Assert.True(gpd.EraseGPD());
+            Assert.True(gpd.AddSetting(IDs.GCardZone, 5, true, SyncType.Server));
+
+            gpd = new GPD(list, GameTitleId);
+            SyncList.Vars record = gpd.xSyncList.Single(s => s.XNameSpace == 3).XSyncList.Single();
+            Assert.Equal((long)IDs.GCardZone, record._EntryID);
+            SyncData data = gpd.SyncData.Single(s => s.XNameSpace == 3);
+            Assert.Equal(new ulong[] {(ulong)record._SyncID, 0}, new[] {data.NextSyncID, data.LastSyncID});
+            Assert.Equal(5, gpd.GetSetting(IDs.GCardZone).Data);
+        }
+
+        [Fact]
+        public void KeepsAvatarAwardsWhenTheTableIsRewritten()
+        {
+            var list = new List<byte>(Gpd(8, 4, Entry(6, 1, new byte[0x2C])));
+            Assert.True(new GPD(list, GameTitleId).AddSetting(IDs.GCardZone, 5, false, SyncType.None));
+            Assert.Single(new GPD(list, GameTitleId).AvatarAwards);
         }
 
         [Fact]

@@ -35,6 +35,21 @@ namespace Rennetix.Tests
         }
 
         [Fact]
+        public void WritesAndReadsTextInStoredOrder()
+        {
+            var list = new List<byte> {0};
+            var io = new IOListStream(list);
+            io.WriteString("hi", IOListStream.StringType.ASCII);
+            io.WriteString("hi", IOListStream.StringType.Unicode);
+            Assert.Equal(new byte[] {0x68, 0x69, 0, 0x68, 0, 0x69}, list.ToArray());
+
+            io.Position = 0;
+            Assert.Equal("hi", io.PeekString(IOListStream.StringType.ASCII, 2));
+            Assert.Equal("hi", io.ReadString(IOListStream.StringType.ASCII, 2));
+            Assert.Equal("hi", io.ReadString(IOListStream.StringType.Unicode, 4));
+        }
+
+        [Fact]
         public void InsertsAndDeletesBytes()
         {
             var list = new List<byte> {1, 2, 3, 4};
