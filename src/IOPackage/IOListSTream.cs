@@ -27,7 +27,7 @@ namespace Rennetix.IOPackage
         #region Variables
 
         /// <summary>
-        /// Last position assigned through the Position setter.
+        /// Position from before the last move through the Position setter.
         /// </summary>
         private long XLast;
         private long Xposition; // current position in stream
@@ -288,7 +288,7 @@ namespace Rennetix.IOPackage
         /// <summary>
         /// Runs on the worker thread and appends absolute list indices to the shared Results list.
         /// Criteria must hold at least one byte, because Criteria[0] is read first. Each candidate
-        /// is read back through Position and Read, so the stream position is moved by the search.
+        /// is read back with Read from its list index, so the search moves the stream position.
         /// </summary>
         private void xSearchBytes(byte[] Criteria, int StartPosition, bool FirstStop, int EndPosition, List<long> Results)
         {
@@ -298,7 +298,7 @@ namespace Rennetix.IOPackage
             }
             int Address = xData.IndexOf(Criteria[0], StartPosition);
             byte[] Section = new byte[Criteria.Length];
-            while (Address > -1 && Address < EndPosition - Criteria.Length - 1)
+            while (Address > -1 && Address <= EndPosition - Criteria.Length)
             {
                 if (Results.Count > 0)
                 {
@@ -307,7 +307,7 @@ namespace Rennetix.IOPackage
                         break;
                     }
                 }
-                Position = Address;
+                Xposition = Address;
                 Read(Section, 0, Criteria.Length);
                 if (CompareBytes(Section, Criteria))
                 {
@@ -372,7 +372,7 @@ namespace Rennetix.IOPackage
                 buffer = new byte[count];
             }
 
-            if (buffer.Length != count)
+            if (buffer.Length < count)
             {
                 Array.Resize(ref buffer, count);
             }
@@ -387,7 +387,7 @@ namespace Rennetix.IOPackage
                 throw new ArgumentOutOfRangeException("count", "Count Cannot be Negative");
             }
 
-            if (xData.Count - Index < count)
+            if (buffer.Length - Index < count)
             {
                 throw new ArgumentException("Invalid Offset and Count!");
             }
@@ -399,7 +399,7 @@ namespace Rennetix.IOPackage
 
             // Copies at most count bytes. Near the end of the list, fewer are returned, and none
             // once Position has reached the end.
-            int bytesleft = (int)(xData.Count - Position);
+            int bytesleft = (int)(xData.Count - Xposition);
             if (bytesleft > count)
             {
                 bytesleft = count;
@@ -412,7 +412,7 @@ namespace Rennetix.IOPackage
 
             for (int Counter = 0, loopTo = bytesleft - 1; Counter <= loopTo; Counter++)
             {
-                buffer[Index + Counter] = xData[(int)(Position + Counter)];
+                buffer[Index + Counter] = xData[(int)(Xposition + Counter)];
             }
 
             Position += bytesleft;
@@ -445,14 +445,14 @@ namespace Rennetix.IOPackage
                         {
                             throw new IOException("Seek Before the beginning of the Data!");
                         }
-                        Position = tempposition;
+                        Position = offset;
                         break;
                     }
 
                 case SeekOrigin.Current:
                     {
                         tempposition1 = (int)(Position + offset);
-                        if (Position + offset < xorigin || tempposition1 < xorigin)
+                        if (Position + offset < 0L || tempposition1 < 0)
                         {
                             throw new IOException("Seek Before the beginning of the stream!");
                         }
@@ -467,7 +467,7 @@ namespace Rennetix.IOPackage
                         {
                             throw new IOException("Seek Before the beginning of the stream!");
                         }
-                        Position = tempposition2;
+                        Position = tempposition2 - xorigin;
                         break;
                     }
 
@@ -518,7 +518,7 @@ namespace Rennetix.IOPackage
                 throw new Exception("Stream Has Been Closed!");
             }
 
-            return xData[(int)Position];
+            return xData[(int)Xposition];
         }
 
         public sbyte PeekInt8()
@@ -710,17 +710,22 @@ namespace Rennetix.IOPackage
             // list.
             for (int Counter = 0, loopTo = count - 1; Counter <= loopTo; Counter++)
             {
-                if (Position + Counter > xData.Count - 1)
+                if (Xposition + Counter > xData.Count - 1)
                 {
                     xData.Add(buffer[Index + Counter]);
                 }
                 else
                 {
-                    xData[(int)(Position + Counter)] = buffer[Index + Counter];
+                    xData[(int)(Xposition + Counter)] = buffer[Index + Counter];
                 }
             }
 
             Position += count;
+            // Data written past the stream's end extends it, so ToArray and WriteTo copy it too.
+            if (Xposition > xlength)
+            {
+                xlength = (int)Xposition;
+            }
         }
 
         public virtual void WriteTo(Stream stream)
@@ -767,7 +772,7 @@ namespace Rennetix.IOPackage
 
             /* THis Section Does NOT Respect the Endian As there is only 1 byte */
 
-            xData[(int)Position] = Convert.ToByte(Value);
+            xData[(int)Xposition] = Convert.ToByte(Value);
             Position += 1L;
         }
 
@@ -776,7 +781,7 @@ namespace Rennetix.IOPackage
 
             /* THis Section Does NOT Respect the Endian As there is only 1 byte */
 
-            xData[(int)Position] = (byte)value;
+            xData[(int)Xposition] = (byte)value;
             Position += 1L;
         }
 
@@ -785,7 +790,7 @@ namespace Rennetix.IOPackage
 
             /* THis Section Does NOT Respect the Endian As there is only 1 byte */
 
-            xData[(int)Position] = value;
+            xData[(int)Xposition] = value;
             Position += 1L;
         }
 
@@ -955,8 +960,8 @@ namespace Rennetix.IOPackage
                 }
 
                 // Every assignment, including those made inside Read, Write and searching, records
-                // the new position here. Jumpback() returns to it.
-                XLast = value;
+                // the position it leaves here. Jumpback() returns to it.
+                XLast = Position;
                 Xposition = xorigin + (int)value;
             }
         }
@@ -1109,9 +1114,9 @@ namespace Rennetix.IOPackage
 
         public byte[] Int24ToBytes(int value)
         {
-            // Accepts only the signed 24-bit range. WriteUInt24 casts to int first, so unsigned
-            // values above 0x7FFFFF throw here.
-            if (value < -8388608 || value > 0x7FFFFF)
+            // Accepts the signed and the unsigned 24-bit range, as WriteInt24 and WriteUInt24 both
+            // pass through here.
+            if (value < -8388608 || value > 0xFFFFFF)
             {
                 throw new Exception("Invalid value");
             }
@@ -1150,6 +1155,9 @@ namespace Rennetix.IOPackage
             // nothing is inserted. Position is not moved.
             for (int Counter = 0, loopTo = (int)(Length - 1U); Counter <= loopTo; Counter++)
                 xData.Insert((int)(DestinationIndex + Counter), (int)SourceIndex + Counter <= Source.Length - 1 ? Source[(int)SourceIndex + Counter] : (byte)0);
+            // Bytes inserted up to the stream's end move that end along.
+            if (DestinationIndex <= xlength)
+                xlength += (int)Length;
         }
 
         public void InsertBytes(byte[] Source, uint DestinationIndex)
@@ -1169,6 +1177,9 @@ namespace Rennetix.IOPackage
             var byteLength = Index + Length > xData.Count ? (int)((ulong)xData.Count - Index) : (int)Length;
             for (int Counter = 0, loopTo = byteLength - 1; Counter <= loopTo; Counter++)
                 xData.RemoveAt((int)Index);
+            // The stream's end moves back by the bytes removed before it.
+            if (Index < xlength)
+                xlength = Math.Max((int)Index, xlength - byteLength);
         }
 
         public byte[] StringToBytes(string Value, StringType stringtype)
@@ -1304,7 +1315,8 @@ namespace Rennetix.IOPackage
 
         public int ReplaceBytes(byte[] Source, byte[] ArrayToReplace, bool ReplaceFirstOnly = false)
         {
-            return ReplaceBytes(Source, ArrayToReplace, xCurrenEndian, ReplaceFirstOnly);
+            // The replacement is written in stored order, as the search matches the pattern.
+            return ReplaceBytes(Source, ArrayToReplace, EndianType.Little, ReplaceFirstOnly);
         }
 
         public virtual byte[] ToArray()
@@ -1313,7 +1325,7 @@ namespace Rennetix.IOPackage
             {
                 throw new Exception("Stream Has Been Closed!");
             }
-            // Holds xlength - xorigin bytes. With the default constructor, xlength stays 0.
+            // Holds xlength - xorigin bytes: the window, or all the data written from the origin.
             var Results = new byte[xlength - xorigin - 1 + 1];
             Buffer.BlockCopy(xData.ToArray(), xorigin, Results, 0, xlength - xorigin);
             return Results;
@@ -1337,9 +1349,11 @@ namespace Rennetix.IOPackage
             }
             else
             {
-                // Growing only raises Capacity; no bytes are added, so Length is unchanged.
+                // Growing adds zero bytes up to the new length.
                 xData.Capacity = (int)value;
+                xData.AddRange(new byte[value - xData.Count]);
             }
+            xlength = (int)value;
 
             // Pulls Position back when truncation leaves it past the end.
             if (Position > Length)

@@ -13,8 +13,8 @@ namespace Rennetix.IOPackage {
     public class Reader : IDisposable {
         #region Variables
         /// <summary>
-        /// Set by every constructor and cleared only by Close. Dispose and Close check it before
-        /// touching the stream.
+        /// Set by every constructor and cleared by Close and Dispose. Dispose and Close check it
+        /// before touching the stream.
         /// </summary>
         private bool _accessed;
         private BinaryReader _bReader;
@@ -60,11 +60,7 @@ namespace Rennetix.IOPackage {
         /// <param name="stream">Stream to access</param>
         /// <param name="isBigEndian">Is data big endian</param>
         public Reader(Stream stream, bool isBigEndian) {
-            // Both write and read access are required. A read-only stream is rejected even though
-            // this class only reads.
-            if(!stream.CanWrite) {
-                throw new Exception("Stream does not have write access!");
-            }
+            // Only read access is required, as this class only reads.
             if(!stream.CanRead) {
                 throw new Exception("Stream does not have read access!");
             }
@@ -481,9 +477,8 @@ namespace Rennetix.IOPackage {
                 throw new Exception("Invalid parameters");
             }
 
-            // Returns an empty string when one byte or none is left, before anything is read. So a
-            // one-byte ASCII string at the very end of the data reads as empty.
-            if(Position >= Length - 1) {
+            // Returns an empty string when no byte is left, before anything is read.
+            if(Position >= Length) {
                 return "";
             }
 
@@ -736,10 +731,9 @@ namespace Rennetix.IOPackage {
             // startposition is cast to int, so starts above int.MaxValue do not survive the cast.
             // The return value is an int offset, or -1 when nothing is found.
             for(int i = (int)startposition; i < Length; i++) {
-                // The scan gives up once a window starting at i would reach the last byte. For
-                // example, with Length 10 and a 3-byte pattern the last start tried is 5, because
-                // 6 + 3 is not below 9.
-                if(searchbytes != null && ((i + searchbytes.Length) >= (Length - 1))) {
+                // The scan gives up once a window starting at i would run past the last byte. For
+                // example, with Length 10 and a 3-byte pattern the last start tried is 7.
+                if(searchbytes != null && ((i + searchbytes.Length) > Length)) {
                     return -1;
                 }
                 // The search moves the real stream position and does not restore it. After a call,
@@ -1175,8 +1169,8 @@ namespace Rennetix.IOPackage {
                 throw new Exception("Invalid parameters");
             }
 
-            // Returns an empty string with one byte or none left, as ReadString does.
-            if(Position >= Length - 1) {
+            // Returns an empty string with no byte left, as ReadString does.
+            if(Position >= Length) {
                 return "";
             }
 
@@ -1407,12 +1401,13 @@ namespace Rennetix.IOPackage {
         /// </summary>
         public void Dispose() {
             try {
-                // Disposes only the underlying stream and leaves _accessed set. A later Close will
-                // still run its Flush and Close steps against the disposed stream.
+                // Disposes the underlying stream and clears _accessed, so a later Close does
+                // nothing.
                 if(_accessed && _bReader != null) {
                     // The reader owns the stream it was given. Disposing it here also closes a
                     // stream passed into the Stream constructor.
                     _bReader.BaseStream.Dispose();
+                    _accessed = false;
                 }
             } catch(Exception ex) {
                 throw new Exception(ex.Message);

@@ -50,6 +50,52 @@ namespace Rennetix.Tests
         }
 
         [Fact]
+        public void ReadsIntoTheCallersBufferAndJumpsBack()
+        {
+            var list = new List<byte> {1, 2, 3, 4, 5, 6, 7, 8};
+            var io = new IOListStream(list);
+            var buffer = new byte[5];
+            Assert.Equal(2, io.Read(buffer, 1, 2));
+            Assert.Equal(new byte[] {0, 1, 2, 0, 0}, buffer);
+            io.ReadUInt32();
+            io.Jumpback();
+            Assert.Equal(2L, io.Position);
+
+            io.Position = 0;
+            var copy = new System.IO.MemoryStream();
+            io.CopyTo(copy);
+            Assert.Equal(list.ToArray(), copy.ToArray());
+
+            io.SetLength(10);
+            Assert.Equal(10L, io.Length);
+            Assert.Equal(10, io.ToArray().Length);
+        }
+
+        [Fact]
+        public void ReadsWritesAndSeeksWithinAWindow()
+        {
+            var list = new List<byte> {1, 2, 3, 4, 5, 6};
+            var io = new IOListStream(list, 2, 3);
+            Assert.Equal(new byte[] {3, 4}, io.ReadBytes(2, IOListStream.EndianType.Little));
+            io.Position = 0;
+            io.WriteBytes(new byte[] {9}, IOListStream.EndianType.Little);
+            Assert.Equal(new byte[] {1, 2, 9, 4, 5, 6}, list.ToArray());
+            Assert.Equal(2L, io.Seek(2, System.IO.SeekOrigin.Begin));
+            Assert.Equal(5, io.ReadUInt8());
+        }
+
+        [Fact]
+        public void BuildsAStreamFromNothing()
+        {
+            var io = new IOListStream();
+            io.Write(new byte[] {1, 2, 3}, 0, 3);
+            io.WriteUInt24(0xFEDCBA);
+            Assert.Equal(new byte[] {1, 2, 3, 0xFE, 0xDC, 0xBA}, io.ToArray());
+            io.Position = 3;
+            Assert.Equal(0xFEDCBAu, io.ReadUInt24());
+        }
+
+        [Fact]
         public void InsertsAndDeletesBytes()
         {
             var list = new List<byte> {1, 2, 3, 4};
@@ -60,6 +106,7 @@ namespace Rennetix.Tests
             Assert.Equal(new byte[] {1, 2, 3, 4}, list.ToArray());
             io.DeleteBytes(2, 10);
             Assert.Equal(new byte[] {1, 2}, list.ToArray());
+            Assert.Equal(new byte[] {1, 2}, io.ToArray());
         }
 
         [Fact]
@@ -76,6 +123,9 @@ namespace Rennetix.Tests
             Assert.Equal("aaZWbbXYccXYdddd", Encoding.ASCII.GetString(list.ToArray()));
             Assert.Equal(2, io.ReplaceBytes(Encoding.ASCII.GetBytes("QR"), pattern, IOListStream.EndianType.Little));
             Assert.Equal("aaZWbbQRccQRdddd", Encoding.ASCII.GetString(list.ToArray()));
+            Assert.Equal(1, io.ReplaceBytes(Encoding.ASCII.GetBytes("UV"), Encoding.ASCII.GetBytes("ZW")));
+            Assert.Equal("aaUVbbQRccQRdddd", Encoding.ASCII.GetString(list.ToArray()));
+            Assert.Equal(new List<long> {14}, io.SearchBytes(Encoding.ASCII.GetBytes("dd"), 14));
         }
     }
 }

@@ -30,6 +30,10 @@ namespace Rennetix.Tests
             Assert.Equal(0xFDFEFFu, reader.ReadUInt24());
             Assert.Equal(0x07060504030201UL, reader.ReadUInt56());
             reader.Close();
+
+            reader = new Reader(new MemoryStream(Data, false), true);
+            Assert.Equal(0x1234, reader.ReadUInt16());
+            reader.Close();
         }
 
         [Fact]
@@ -42,6 +46,7 @@ namespace Rennetix.Tests
             Assert.Equal(0x12345678, reader.ReadInt32());
             Assert.Equal(1.0, reader.PeekDouble());
             Assert.Equal(0x3FF0000000000000L, reader.ReadInt64());
+            Assert.Equal("AB", reader.PeekString(StringType.Unicode, 4));
             Assert.Equal("AB", reader.ReadString(StringType.Unicode, 4));
             reader.Close();
             File.Delete(path);
@@ -54,6 +59,7 @@ namespace Rennetix.Tests
             Assert.Equal(2, reader.SearchString("HELLO", StringType.Ascii));
             Assert.Equal(9, reader.SearchString("HELLO", StringType.Ascii, 3));
             Assert.Equal(-1, reader.SearchString("WORLD", StringType.Ascii));
+            Assert.Equal(14, reader.SearchString("xxxx", StringType.Ascii, 11));
             Assert.Equal(new long[] {2, 9}, reader.SearchHexString("48454C4C4F", false));
             Assert.Equal(new long[] {2}, reader.SearchHexString("48454C4C4F", true));
             reader.Position = 0;
