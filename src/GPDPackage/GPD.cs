@@ -44,7 +44,16 @@ namespace Rennetix.GPDPackage
             IO = new RWStream(GPDFile, true, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
             XStreamType = StreamType.LocalFile;
             xTitleID = _TitleId;
-            Initialize();
+            try
+            {
+                Initialize();
+            }
+            catch
+            {
+                // The file this constructor opened is released when it is not a valid GPD.
+                IO.Close();
+                throw;
+            }
         }
 
         /// <summary>
@@ -732,7 +741,7 @@ namespace Rennetix.GPDPackage
                 xheader.FreespaceTableEntryCount = IO.ReadUInt32();
                 Headers = new Header(xheader);
 
-                for (long i = 0; i <= xheader.EntryCount - 1; i++)
+                for (long i = 0; i < xheader.EntryCount; i++)
                 {
                     IO.Position = 0x18 + (0x12 * i);
                     ushort Namespace = IO.ReadUInt16();
@@ -898,13 +907,12 @@ namespace Rennetix.GPDPackage
             SettingEntry sEntry = GetSetting(IDs.GCardTitleAchievementsEarned, (DataTypes)1);
 
             if (sEntry == null)
-                AddSetting(IDs.GCardTitleAchievementsEarned, value, true, SyncType.Server);
+                return AddSetting(IDs.GCardTitleAchievementsEarned, value, true, SyncType.Server);
             else
             {
                 sEntry.vars.Data = (int)value;
-                sEntry.Update(SyncType.Server);
+                return sEntry.Update(SyncType.Server);
             }
-            return true;
         }
 
         /// <summary>
@@ -917,13 +925,12 @@ namespace Rennetix.GPDPackage
             SettingEntry sEntry = GetSetting(IDs.GCardTitleCreditEarned, (DataTypes)1);
 
             if (sEntry == null)
-                AddSetting(IDs.GCardTitleCreditEarned, value, true, SyncType.Server);
+                return AddSetting(IDs.GCardTitleCreditEarned, value, true, SyncType.Server);
             else
             {
                 sEntry.vars.Data = (int)value;
-                sEntry.Update(SyncType.Server);
+                return sEntry.Update(SyncType.Server);
             }
-            return true;
         }
 
         private int sortbyid(Entry x1, Entry x2)
@@ -1138,9 +1145,10 @@ namespace Rennetix.GPDPackage
             }
             if (xType == SyncType.Server)
             {
-                syncID++;
+                // The record takes the next sync ID, and the next one after it is stored.
                 xVar._EntryID = (int)ID;
                 xVar._SyncID = (int)syncID;
+                syncID++;
                 Synclist[synclistdex].XSyncList.Add(xVar);
             }
             else

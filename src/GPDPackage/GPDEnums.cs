@@ -53,7 +53,7 @@ namespace Rennetix.GPDPackage
         UserPreferredColor1 = 0x1004001D,
         UserPreferredColor2 = 0x1004001E,
         UserControlSensitivity = 0x10040018,
-        UserCruxBGLargePublic = 0x0406403F,
+        UserCruxBGLargePublic = 0x406403FE,
         UserCruxBGSmallPublic = 0x406403FD,
         UserCruxBio = 0x43E803FA,
         UserCruxLastChangeTime = 0x700803F4,

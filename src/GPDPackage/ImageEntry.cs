@@ -19,7 +19,7 @@ namespace Rennetix.GPDPackage
         {
             try
             {
-                ExtractImage();
+                ExtractImage().Dispose();
                 return true;
             }
             catch (Exception)

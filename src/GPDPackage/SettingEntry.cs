@@ -85,13 +85,28 @@ namespace Rennetix.GPDPackage
 
 
         /// <summary>
-        /// Rewrites the record in place at the existing Offset; the entry is never resized.
+        /// Rewrites the record in place at the existing Offset. A binary or string value longer
+        /// than the entry moves the record to newly allocated space and frees the old one.
         /// </summary>
         public bool Update(SyncType type)
         {
             try
             {
                 long position = _XIO.IO.Position;
+
+                int size = 24 + (vars.DataType == DataTypes.Binary ? ((byte[])vars.Data).Length
+                    : vars.DataType == DataTypes.String ? (Convert.ToString(vars.Data).Length + 1) * 2 : 0);
+                if (size > Length)
+                {
+                    // New space is allocated before the old record is freed, as SyncList.Update
+                    // does; the table rewritten below holds the new offset and length.
+                    int offset = _XIO.AllocateData(size);
+                    if (offset == -1) return false;
+                    _XIO.xFreeSpaceEntries.Add(new FreeSpaceEntry(this));
+                    _XIO.FreeSort();
+                    _Offset = (uint)offset;
+                    _Length = (uint)size;
+                }
 
                 _XIO.IO.Position = Offset;
 

@@ -24,7 +24,7 @@ namespace Rennetix.GPDPackage
         {
             Vars XVar = new Vars();
             _XIO.IO.Position = Offset;
-            for (int i = 0; i <= ((entry.Length / 16) - 1); i++)
+            for (int i = 0; i < entry.Length / 16; i++)
             {
                 XVar._EntryID = _XIO.IO.ReadInt64();
                 XVar._SyncID = _XIO.IO.ReadInt64();
@@ -77,11 +77,11 @@ namespace Rennetix.GPDPackage
                 _XIO.IO.Position = position;
                 _XIO.IO.Flush();
 
-                // The table is rewritten only when the entry moved, which the old Length tells;
-                // the table written must already hold the new length.
-                bool moved = DataLength > Length;
+                // The table is rewritten whenever the length changed, and so whenever the entry
+                // moved; the table written must already hold the new length.
+                bool resized = DataLength != Length;
                 _Length = (uint)DataLength;
-                if (moved) _XIO.UpdateXDBF();
+                if (resized) _XIO.UpdateXDBF();
                 return true;
             }
             catch

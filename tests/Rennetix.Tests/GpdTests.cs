@@ -180,7 +180,7 @@ namespace Rennetix.Tests
         [InlineData(false)]
         public void CreatesMissingSettingsSyncListAndData(bool erased)
         {
-            var list = new List<byte>(erased ? GameGpd() : Gpd(8, 4, Entry(5, 0x8000, new BigEndianWriter().Text("Test Game").ToArray())));
+            var list = new List<byte>(erased ? GameGpd() : Gpd(8, 4));
             var gpd = new GPD(list, GameTitleId);
             if (erased) Assert.True(gpd.EraseGPD());
             Assert.True(gpd.AddSetting(IDs.GCardZone, 5, true, SyncType.Server));
@@ -189,8 +189,17 @@ namespace Rennetix.Tests
             SyncList.Vars record = gpd.xSyncList.Single(s => s.XNameSpace == 3).XSyncList.Single();
             Assert.Equal((long)IDs.GCardZone, record._EntryID);
             SyncData data = gpd.SyncData.Single(s => s.XNameSpace == 3);
-            Assert.Equal(new ulong[] {(ulong)record._SyncID, 0}, new[] {data.NextSyncID, data.LastSyncID});
+            Assert.Equal(1L, record._SyncID);
+            Assert.Equal(new ulong[] {2, 0}, new[] {data.NextSyncID, data.LastSyncID});
             Assert.Equal(5, gpd.GetSetting(IDs.GCardZone).Data);
+        }
+
+        [Fact]
+        public void ReadsLargeBackgroundSettingAndEmptySyncList()
+        {
+            var gpd = new GPD(new List<byte>(Gpd(8, 4, Entry(3, 0x406403FE, SettingString(0x406403FE, "Large")))), GameTitleId);
+            Assert.Equal("Large", gpd.GetSetting(IDs.UserCruxBGLargePublic).Data);
+            Assert.Empty(new SyncList(new Entry(3, SyncListId, 0, 0, gpd)).XSyncList);
         }
 
         [Fact]
@@ -254,9 +263,16 @@ namespace Rennetix.Tests
             Strings name = gpd.Strings[0];
             name.Title = "New Game";
             Assert.True(name.Update());
+            SettingEntry specific = gpd.GetSetting(IDs.TitleSpecific1);
+            byte[] longer = Enumerable.Range(1, 16).Select(i => (byte)i).ToArray();
+            specific.vars.Data = longer;
+            Assert.True(specific.Update(SyncType.None));
             SyncData sync = gpd.SyncData.Single(s => s.XNameSpace == 1);
             sync.LastSyncID = 7;
             Assert.True(sync.Update());
+            SyncList achievementList = gpd.xSyncList.Single(s => s.XNameSpace == 1);
+            achievementList.XSyncList.RemoveAt(2);
+            Assert.True(achievementList.Update());
             gpd.Close();
 
             gpd = new GPD(path, GameTitleId);
@@ -264,6 +280,8 @@ namespace Rennetix.Tests
             Assert.Equal("Hi", gpd.GetSetting(IDs.GCardMotto).Data);
             Assert.Equal("New Game", gpd.GetStringByID(IDs.TitleInformation));
             Assert.Equal(7UL, gpd.SyncData.Single(s => s.XNameSpace == 1).LastSyncID);
+            Assert.Equal(longer, gpd.GetSetting(IDs.TitleSpecific1).Data);
+            Assert.Equal(2, gpd.xSyncList.Single(s => s.XNameSpace == 1).XSyncList.Count);
             gpd.Close();
             File.Delete(path);
         }
