@@ -12,16 +12,20 @@ namespace Rennetix.Algorithms
         #region Methods
         public static byte[] Compute(byte[] buffer)
         {
-            SHA1CryptoServiceProvider sha1 = new SHA1CryptoServiceProvider();
-            return sha1.ComputeHash(buffer);
+            using (SHA1CryptoServiceProvider sha1 = new SHA1CryptoServiceProvider())
+            {
+                return sha1.ComputeHash(buffer);
+            }
         }
         /// <summary>
         /// offset and count must lie within buffer, or ComputeHash throws.
         /// </summary>
         public static byte[] Compute(byte[] buffer, int offset, int count)
         {
-            SHA1CryptoServiceProvider sha1 = new SHA1CryptoServiceProvider();
-            return sha1.ComputeHash(buffer, offset, count);
+            using (SHA1CryptoServiceProvider sha1 = new SHA1CryptoServiceProvider())
+            {
+                return sha1.ComputeHash(buffer, offset, count);
+            }
         }
         /// <summary>
         /// Closing the BinaryReader also closes the passed stream, so the caller cannot use it

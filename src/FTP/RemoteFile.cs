@@ -60,7 +60,8 @@ namespace Rennetix.FTP
             }
             else
             {
-                // A time shows no year, so ParseExact fills in the current year.
+                // A time shows no year, so ParseExact fills in the current year; a date that
+                // lands in the future belongs to the year before.
                 format = "MMM dd H:mm";
             }
             //correction for unix time like "Jul  3 11:09"
@@ -70,6 +71,7 @@ namespace Rennetix.FTP
             }
 
             _date = DateTime.ParseExact(dateStr, format, (IFormatProvider)CultureInfo.GetCultureInfo("en-US"), DateTimeStyles.AllowWhiteSpaces);
+            if (format == "MMM dd H:mm" && _date > DateTime.Now) _date = _date.AddYears(-1);
             //Get name
             if (_isSymLink && data.IndexOf(unixSymLinkPathSeparator) > 0)
             {
@@ -164,13 +166,15 @@ namespace Rennetix.FTP
                 dateStr = string.Format("{0}0{1}", dateStr.Substring(0, 4), dateStr.Substring(5));
             }
             _date = DateTime.ParseExact(dateStr, format, (IFormatProvider)CultureInfo.GetCultureInfo("en-US"), DateTimeStyles.AllowWhiteSpaces);
+            if (format == "MMM dd H:mm" && _date > DateTime.Now) _date = _date.AddYears(-1);
             // Name pieces are joined without spaces, so spaces in the name are lost.
             for (int i = 14; i <= strs.Length - 1; i++)
             {
                 this._name = this._name + strs[i];
             }
             //Полный путь к объекту
-            _path = string.Format("{0}/{1}", path, _name);
+            _fullname = string.Format("{0}/{1}", path, _name);
+            _path = path;
             //узнаем расширение
             if (_name.Contains("."))
             {

@@ -50,6 +50,7 @@ namespace Rennetix.STFSPackage
                     outStream.Close(true);
                     return buffer;
                 }
+                outStream.Close(true);
                 return null;
             }
             catch

@@ -332,12 +332,12 @@ namespace Rennetix.STFSPackage
             get { return IsoFunctions.ByteArrayToHexString(_saveConsoleID); }
             set
             {
-                // Ten hex digits make the 5-byte console ID. Anything longer is replaced by all FF
-                // bytes instead of being rejected.
+                // Ten hex digits make the 5-byte console ID; fewer are padded with leading zeros.
+                // Anything longer is replaced by all FF bytes instead of being rejected.
                 if (value.Length > 10)
                     _saveConsoleID = IsoFunctions.HexToBytes("FFFFFFFFFF");
                 else
-                    _saveConsoleID = IsoFunctions.HexToBytes(value);
+                    _saveConsoleID = IsoFunctions.HexToBytes(value.PadLeft(10, '0'));
             }
         }
 

@@ -190,6 +190,7 @@ namespace Rennetix.Tests
             var stfs = new Stfs(path);
             stfs.HeaderData.DisplayName = "Renamed";
             stfs.HeaderData.TitleName = "Other Game";
+            stfs.HeaderData.ConsoleID = "0A0B";
             RWStream io = stfs.MainIo;
             Assert.True(stfs.HeaderData.Write(ref io));
             stfs.Close();
@@ -198,6 +199,8 @@ namespace Rennetix.Tests
             Assert.Equal("Renamed", stfs.HeaderData.DisplayName);
             Assert.Equal("Other Game", stfs.HeaderData.TitleName);
             Assert.Equal("Publisher", stfs.HeaderData.PublisherName);
+            Assert.Equal("0000000A0B", stfs.HeaderData.ConsoleID);
+            Assert.Equal("E000112233445566", stfs.HeaderData.ProfileID);
             Assert.Equal(7, stfs.HeaderData.ContentImage.Width);
             stfs.Close();
             System.IO.File.Delete(path);
