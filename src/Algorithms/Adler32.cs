@@ -35,7 +35,7 @@ namespace Rennetix.Algorithms
                     b = (b + a)%baseValue;
                 }
             }
-            var returnbuffer = BitConverter.GetBytes(Convert.ToUInt32(b << 16 | a));
+            var returnbuffer = BitConverter.GetBytes(b << 16 | a);
             // BitConverter gives little-endian bytes here, and reversing them makes the result
             // big-endian.
             Array.Reverse(returnbuffer);

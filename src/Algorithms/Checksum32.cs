@@ -30,7 +30,7 @@ namespace Rennetix.Algorithms
 
             // BitConverter uses host byte order. Reversing it makes the result big-endian on
             // little-endian hosts.
-            buffer = BitConverter.GetBytes(Convert.ToUInt32(checksum));
+            buffer = BitConverter.GetBytes(checksum);
             Array.Reverse(buffer);
             return buffer;
         }

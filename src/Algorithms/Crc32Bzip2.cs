@@ -44,7 +44,7 @@ namespace Rennetix.Algorithms
                 result = result << 8 ^ table[tableLook];
             }
             result ^= uint.MaxValue;
-            bytes = BitConverter.GetBytes(Convert.ToUInt32(result));
+            bytes = BitConverter.GetBytes(result);
             Array.Reverse(bytes);
             return bytes;
         }

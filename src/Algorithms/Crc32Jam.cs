@@ -36,9 +36,9 @@ namespace Rennetix.Algorithms
             {
                 // Bits go LSB first: the running value shifts right, and its low byte xored with
                 // the input byte picks the table entry.
-                crc = crc >> 8 ^ values[Convert.ToUInt32(crc ^ b) & 255];
+                crc = crc >> 8 ^ values[(crc ^ b) & 255];
             }
-            buffer = BitConverter.GetBytes(Convert.ToUInt32(crc));
+            buffer = BitConverter.GetBytes(crc);
             Array.Reverse(buffer);
             return buffer;
         }

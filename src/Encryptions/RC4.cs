@@ -33,10 +33,6 @@ namespace Rennetix.Encryptions
                 {
                     throw new CryptographicException("Invalid key");
                 }
-                if (xKey != null)
-                {
-                    xKey = null;
-                }
                 // The key is stored as a copy, so later changes to the caller's array have no
                 // effect.
                 xKey = new byte[value.Length];
@@ -71,10 +67,6 @@ namespace Rennetix.Encryptions
             {
                 throw new CryptographicException("Invalid key");
             }
-            if (Table != null)
-            {
-                Table = null;
-            }
             Table = new uint[256];
             for (var t = 0x0; t <= 0xFF; t++)
             {
@@ -86,9 +78,9 @@ namespace Rennetix.Encryptions
             {
                 // Each byte of the key is reused cyclically over the 256 swaps. Every table entry
                 // stays in the range 0..255.
-                v = Convert.ToUInt32((v + Table[t] + xKey[t % xKey.Length]) % 0x100);
-                u = Table[Convert.ToInt32(v)];
-                Table[Convert.ToInt32(v)] = Table[t];
+                v = (v + Table[t] + xKey[t % xKey.Length]) % 0x100;
+                u = Table[v];
+                Table[v] = Table[t];
                 Table[t] = u;
             }
         }
@@ -111,7 +103,7 @@ namespace Rennetix.Encryptions
                 Table[a] = Table[b];
                 Table[b] = v;
                 Data[t] =
-                    Convert.ToByte(Data[t] ^ Table[Convert.ToInt32(((Table[a] + Table[b])) % 0x100)]);
+                    Convert.ToByte(Data[t] ^ Table[(Table[a] + Table[b]) % 0x100]);
             }
         }
 

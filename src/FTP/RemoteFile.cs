@@ -70,7 +70,7 @@ namespace Rennetix.FTP
                 dateStr = string.Format("{0}0{1}", dateStr.Substring(0, 4), dateStr.Substring(5));
             }
 
-            _date = DateTime.ParseExact(dateStr, format, (IFormatProvider)CultureInfo.GetCultureInfo("en-US"), DateTimeStyles.AllowWhiteSpaces);
+            _date = DateTime.ParseExact(dateStr, format, CultureInfo.GetCultureInfo("en-US"), DateTimeStyles.AllowWhiteSpaces);
             if (format == "MMM dd H:mm" && _date > DateTime.Now) _date = _date.AddYears(-1);
             //Get name
             if (_isSymLink && data.IndexOf(unixSymLinkPathSeparator) > 0)
@@ -105,7 +105,7 @@ namespace Rennetix.FTP
             string timeStr = data.Substring(0, 7);
             data = data.Substring(7, data.Length - 7).Trim();
 
-            _date = DateTime.Parse(string.Format("{0} {1}", dateStr, timeStr), (IFormatProvider)CultureInfo.GetCultureInfo("en-US"));
+            _date = DateTime.Parse(string.Format("{0} {1}", dateStr, timeStr), CultureInfo.GetCultureInfo("en-US"));
 
             // "<DIR>" marks a folder, and its size stays 0.
             if (data.Substring(0, 5) == "<DIR>")
@@ -165,7 +165,7 @@ namespace Rennetix.FTP
             {
                 dateStr = string.Format("{0}0{1}", dateStr.Substring(0, 4), dateStr.Substring(5));
             }
-            _date = DateTime.ParseExact(dateStr, format, (IFormatProvider)CultureInfo.GetCultureInfo("en-US"), DateTimeStyles.AllowWhiteSpaces);
+            _date = DateTime.ParseExact(dateStr, format, CultureInfo.GetCultureInfo("en-US"), DateTimeStyles.AllowWhiteSpaces);
             if (format == "MMM dd H:mm" && _date > DateTime.Now) _date = _date.AddYears(-1);
             // Name pieces are joined without spaces, so spaces in the name are lost.
             for (int i = 14; i <= strs.Length - 1; i++)

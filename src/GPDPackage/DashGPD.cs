@@ -68,7 +68,7 @@ namespace Rennetix.GPDPackage
                 {
                     // 0x14 for five uint32 values, 0x14 reserved bytes, then the UTF-16 name with
                     // its terminator. A 4-character name gives 0x28 + 5 * 2 = 0x32 bytes.
-                    int sizeneeded = (int)0x28 + ((titlestring.Length + 1) * 2); //Name, Title ID, Achievement Count, Achievement Unlocked, GamerScore Total, GamerScore Unlocked, Unknown
+                    int sizeneeded = 0x28 + ((titlestring.Length + 1) * 2); //Name, Title ID, Achievement Count, Achievement Unlocked, GamerScore Total, GamerScore Unlocked, Unknown
 
                     // -1 means no space could be allocated; nothing has been written yet, so
                     // returning here leaves the file unchanged.
@@ -325,7 +325,7 @@ namespace Rennetix.GPDPackage
         {
             // The string is parsed as hexadecimal, e.g. "1A" is 26. Malformed input throws here,
             // because there is no catch.
-            return GetGPDTitle((UInt32)Convert.ToUInt32(TitleID, 16));
+            return GetGPDTitle(Convert.ToUInt32(TitleID, 16));
         }
     }
 }

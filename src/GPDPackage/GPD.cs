@@ -122,7 +122,7 @@ namespace Rennetix.GPDPackage
 
                 if (settingExists != -1)
                 {
-                    xFreeSpaceEntries.Add(new FreeSpaceEntry((Entry)xSettings[settingExists]));
+                    xFreeSpaceEntries.Add(new FreeSpaceEntry(xSettings[settingExists]));
                     FreeSort();
                     xSettings.RemoveAt(settingExists);
                 }
@@ -238,7 +238,7 @@ namespace Rennetix.GPDPackage
                 
                 if (imageIndex != -1)
                 {
-                    xFreeSpaceEntries.Add(new FreeSpaceEntry((Entry)ImageList[imageIndex]));
+                    xFreeSpaceEntries.Add(new FreeSpaceEntry(ImageList[imageIndex]));
                     FreeSort();
                     ImageList.RemoveAt(imageIndex);
                 }
@@ -268,7 +268,7 @@ namespace Rennetix.GPDPackage
             {
                 if (imageid == 32768) return false;
                 int Index = GetImageIndex(imageid);
-                xFreeSpaceEntries.Add(new FreeSpaceEntry((Entry)ImageList[Index]));
+                xFreeSpaceEntries.Add(new FreeSpaceEntry(ImageList[Index]));
                 ImageList.RemoveAt(Index);
 
                 return (FreeSort() && UpdateXDBF());
@@ -292,7 +292,7 @@ namespace Rennetix.GPDPackage
                 {
                     if (xSettings[i].Settings.SettingID == (int)ID)
                     {
-                        xFreeSpaceEntries.Add(new FreeSpaceEntry((Entry)xSettings[i]));
+                        xFreeSpaceEntries.Add(new FreeSpaceEntry(xSettings[i]));
                         xSettings.RemoveAt(i);
                     }
                 }
@@ -606,7 +606,7 @@ namespace Rennetix.GPDPackage
                         xnow = xnow.AddMinutes(MintesBetween);
                     }
                 }
-                return UpdateGS(); ;
+                return UpdateGS();
             }
             catch (Exception)
             {
@@ -625,7 +625,7 @@ namespace Rennetix.GPDPackage
                 if (i > ImageList.Count - 1) break;
                 if (ImageList[i].ID != 0x8000)
                 {
-                    xFreeSpaceEntries.Add(new FreeSpaceEntry((Entry)ImageList[i]));
+                    xFreeSpaceEntries.Add(new FreeSpaceEntry(ImageList[i]));
                     ImageList.RemoveAt(i);
                     i--;
                 }
@@ -649,7 +649,7 @@ namespace Rennetix.GPDPackage
                     Achievement.Update();
                 }
             }
-            for (int i = 0; i <= Settings.Length - 1; i--, i++)
+            for (int i = 0; i <= Settings.Length - 1;)
             {
                 if (i > Settings.Length - 1) break;
                 DeleteSetting((IDs)Settings[i].ID);
@@ -661,7 +661,7 @@ namespace Rennetix.GPDPackage
                 if (Synclist[i].XNameSpace == 1) {Synclist[i].XSyncList.Reverse(); Synclist[i].Update();}
                 else if (Synclist[i]._Namespace == 3)
                 {
-                    xFreeSpaceEntries.Add(new FreeSpaceEntry((Entry)Synclist[i]));
+                    xFreeSpaceEntries.Add(new FreeSpaceEntry(Synclist[i]));
                     Synclist.RemoveAt(i);
                     i--;
                 }
@@ -699,7 +699,7 @@ namespace Rennetix.GPDPackage
                 if (Xsettings == null || Xsettings.Length == 0) return false;
                 foreach (SettingEntry Setting in Xsettings)
                 {
-                    File.WriteAllBytes(Outpath + "\\" + Convert.ToString(((IDs)Setting.ID).ToString()), (byte[])Setting.vars.Data);
+                    File.WriteAllBytes(Outpath + "\\" + ((IDs)Setting.ID).ToString(), (byte[])Setting.vars.Data);
                 }
                 return true;
             }
@@ -904,7 +904,7 @@ namespace Rennetix.GPDPackage
         /// <returns>Whether or not the action was successful</returns>
         private bool SetTotalArchieved(uint value)
         {
-            SettingEntry sEntry = GetSetting(IDs.GCardTitleAchievementsEarned, (DataTypes)1);
+            SettingEntry sEntry = GetSetting(IDs.GCardTitleAchievementsEarned, DataTypes.Int32);
 
             if (sEntry == null)
                 return AddSetting(IDs.GCardTitleAchievementsEarned, value, true, SyncType.Server);
@@ -922,7 +922,7 @@ namespace Rennetix.GPDPackage
         /// <returns>Whether or not the action was successful</returns>
         private bool SetTotalGS(uint value)
         {
-            SettingEntry sEntry = GetSetting(IDs.GCardTitleCreditEarned, (DataTypes)1);
+            SettingEntry sEntry = GetSetting(IDs.GCardTitleCreditEarned, DataTypes.Int32);
 
             if (sEntry == null)
                 return AddSetting(IDs.GCardTitleCreditEarned, value, true, SyncType.Server);
@@ -983,7 +983,7 @@ namespace Rennetix.GPDPackage
 
         private int sortns(Entry Ee, Entry Er)
         {
-            return Convert.ToByte(Ee.XNameSpace).CompareTo(Convert.ToByte(Er.XNameSpace));
+            return Ee.XNameSpace.CompareTo(Er.XNameSpace);
         }
 
         private int GetxSettingsize(Object Data, ref DataTypes Type)
@@ -1114,7 +1114,7 @@ namespace Rennetix.GPDPackage
                     int offset = AllocateData(24);
                     if (offset == -1) return false;
 
-                    NewSyncData = new SyncData(1, 0, 0, new Entry(NS, 0x200000000, (uint)offset, (uint)24, this));
+                    NewSyncData = new SyncData(1, 0, 0, new Entry(NS, 0x200000000, (uint)offset, 24, this));
                     if (NS == 1)
                     {
                         NewSyncData.LastSyncID = 0;

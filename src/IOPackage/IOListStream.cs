@@ -54,7 +54,6 @@ namespace Rennetix.IOPackage
             xCurrenEndian = Endian;
             xorigin = 0;
             xisOpen = true;
-            return;
         }
 
         public IOListStream(List<byte> Data, EndianType Endian = EndianType.Big)
@@ -70,7 +69,6 @@ namespace Rennetix.IOPackage
             xlength = xData.Count;
             xorigin = 0;
             xisOpen = true;
-            return;
         }
 
         /// <summary>
@@ -107,7 +105,6 @@ namespace Rennetix.IOPackage
             Xposition = index;
             xlength = index + count;
             xisOpen = true;
-            return;
         }
 
         public byte[] ReadBytes(int Length, EndianType Endian)
@@ -117,8 +114,7 @@ namespace Rennetix.IOPackage
                 throw new Exception("Stream Has Been Closed!");
             }
 
-            // Length - 1 + 1 is just Length bytes.
-            byte[] Results = new byte[Length - 1 + 1];
+            byte[] Results = new byte[Length];
             XLast = Position;
             Read(Results, 0, Length);
             // BitConverter decodes in the machine's byte order, which is little-endian on the
@@ -332,8 +328,6 @@ namespace Rennetix.IOPackage
             {
                 xthread.Abort();
             }
-
-            return;
         }
 
         public List<long> SearchBytes(byte[] Criteria, int StartPosition = 0, bool ReturnOnFirst = false, int Endposition = -1)
@@ -410,7 +404,7 @@ namespace Rennetix.IOPackage
                 return 0;
             }
 
-            for (int Counter = 0, loopTo = bytesleft - 1; Counter <= loopTo; Counter++)
+            for (int Counter = 0; Counter < bytesleft; Counter++)
             {
                 buffer[Index + Counter] = xData[(int)(Xposition + Counter)];
             }
@@ -493,7 +487,7 @@ namespace Rennetix.IOPackage
             // stream.
             var position = Position;
 
-            var Results = new byte[Length - 1 + 1];
+            var Results = new byte[Length];
 
             Read(Results, 0, Length);
 
@@ -666,9 +660,8 @@ namespace Rennetix.IOPackage
             XLast = Position;
             // Copies into a temporary array so that reversing for big endian never alters the
             // caller's buffer.
-            var Temparray = new byte[length - 1 + 1];
+            var Temparray = new byte[length];
             Array.Copy(buffer, SourceIndex, Temparray, 0, length);
-            buffer = null;
             if (endian == EndianType.Big)
             {
                 Array.Reverse(Temparray);
@@ -676,7 +669,6 @@ namespace Rennetix.IOPackage
 
             Position = Destinationindex;
             Write(Temparray, 0, length);
-            Temparray = null;
         }
 
         public override void Write(byte[] buffer, int Index, int count)
@@ -708,7 +700,7 @@ namespace Rennetix.IOPackage
 
             // Bytes inside the list are overwritten; bytes past its end are appended, growing the
             // list.
-            for (int Counter = 0, loopTo = count - 1; Counter <= loopTo; Counter++)
+            for (int Counter = 0; Counter < count; Counter++)
             {
                 if (Xposition + Counter > xData.Count - 1)
                 {
@@ -911,7 +903,7 @@ namespace Rennetix.IOPackage
 
         public void WriteNull(int count)
         {
-            var NullArray = new byte[count - 1 + 1];
+            var NullArray = new byte[count];
             WriteBytes(NullArray);
         }
 
@@ -1102,7 +1094,7 @@ namespace Rennetix.IOPackage
                 return false;
             }
 
-            for (int Counter = 0, loopTo = First.Length - 1; Counter <= loopTo; Counter++)
+            for (int Counter = 0; Counter < First.Length; Counter++)
             {
                 if (First[Counter] != Second[Counter])
                 {
@@ -1175,7 +1167,7 @@ namespace Rennetix.IOPackage
             // Clamps the deletion at the end of the list. Example: Count 10, Index 8 and Length 5
             // remove 2 bytes. Each RemoveAt at the same index pulls the next byte down.
             var byteLength = Index + Length > xData.Count ? (int)((ulong)xData.Count - Index) : (int)Length;
-            for (int Counter = 0, loopTo = byteLength - 1; Counter <= loopTo; Counter++)
+            for (int Counter = 0; Counter < byteLength; Counter++)
                 xData.RemoveAt((int)Index);
             // The stream's end moves back by the bytes removed before it.
             if (Index < xlength)
@@ -1199,8 +1191,8 @@ namespace Rennetix.IOPackage
                     }
 
                     // Two hex characters make one byte. Example: "0A1B" becomes {0x0A, 0x1B}.
-                    var Results = new byte[Value.Length / 2 - 1 + 1];
-                    for (int Counter = 0, loopTo = Value.Length / 2 - 1; Counter <= loopTo; Counter++)
+                    var Results = new byte[Value.Length / 2];
+                    for (int Counter = 0; Counter < Value.Length / 2; Counter++)
                         Results[Counter] = Convert.ToByte(Value.Substring(Counter * 2, 2), 16);
 
                     return Results;
@@ -1326,7 +1318,7 @@ namespace Rennetix.IOPackage
                 throw new Exception("Stream Has Been Closed!");
             }
             // Holds xlength - xorigin bytes: the window, or all the data written from the origin.
-            var Results = new byte[xlength - xorigin - 1 + 1];
+            var Results = new byte[xlength - xorigin];
             Buffer.BlockCopy(xData.ToArray(), xorigin, Results, 0, xlength - xorigin);
             return Results;
         }
@@ -1342,7 +1334,7 @@ namespace Rennetix.IOPackage
             if (value < xData.Count)
             {
                 // Removes bytes from the end down to index value.
-                for (int Counter = count, loopTo = (int)value; Counter >= loopTo; Counter += -1)
+                for (int Counter = count; Counter >= value; Counter--)
                 {
                     xData.RemoveAt(Counter);
                 }
