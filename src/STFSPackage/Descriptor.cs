@@ -37,8 +37,8 @@ namespace Rennetix.STFSPackage
             // The value at 832 is rounded up to a 4096 multiple and only bits 12-15 are kept. For
             // example, 0x971A + 0xFFF = 0xA719, which gives 0xA.
             mainIo.Position = 832L;
-            int tmpInt = mainIo.ReadInt32();
-            _baseByte = (byte) ((tmpInt + 4095 & 61440) >> 12);
+            int headerSize = mainIo.ReadInt32();
+            _baseByte = (byte) ((headerSize + 4095 & 61440) >> 12);
             // Bytes 889 and 890 must be 36 and 0. The low two bits of the byte at 891 must fit the
             // base byte.
             mainIo.Position = 889L;
@@ -52,19 +52,19 @@ namespace Rennetix.STFSPackage
                 throw new Exception("Invalid STFS format");
             }
 
-            byte tmpByte = (byte) (mainIo.ReadUInt8() & 3);
+            byte flagByte = (byte) (mainIo.ReadUInt8() & 3);
             _fileTableBlock = mainIo.ReadBytes(5);
             // The allocated block count and the unallocated block count are read in that order
             // from 917.
             mainIo.Position = 917L;
             _totalAllocatedBlockCount = mainIo.ReadUInt32();
-            uint tmpTotalUnallocatedBlockCount = mainIo.ReadUInt32();
+            uint totalUnallocatedBlockCount = mainIo.ReadUInt32();
             // A base of 0xA needs flag 0 or 2 and uses Type1 (shift 1). A base of 0xB needs flag 1
             // and uses Type0 (shift 0). Anything else is rejected.
             switch (_baseByte)
             {
                 case 0xa:
-                    switch (tmpByte)
+                    switch (flagByte)
                     {
                         case 0:
                         case 2:
@@ -78,7 +78,7 @@ namespace Rennetix.STFSPackage
                     break;
 
                 case 0xb:
-                    if (tmpByte != 1)
+                    if (flagByte != 1)
                     {
                         throw new Exception("Invalid STFS format");
                     }
@@ -99,7 +99,7 @@ namespace Rennetix.STFSPackage
             // Bit 1 of the flag byte goes to bit 30, which BlockRecord.Index reads. The
             // unallocated count starts at bit 15, and BlocksFree returns only its low 15 bits.
             _blockRecord = new BlockRecord(
-                (uint) ((tmpByte >> 1 & 1) << 30) | tmpTotalUnallocatedBlockCount << 15);
+                (uint) ((flagByte >> 1 & 1) << 30) | totalUnallocatedBlockCount << 15);
             // Shrinks the count to the last block whose data offset lies inside the stream. If no
             // block does, the count becomes 0.
             for (uint i = _totalAllocatedBlockCount; i > 0u; i--)
@@ -172,19 +172,19 @@ namespace Rennetix.STFSPackage
                 // Steps past hash blocks placed between the data blocks. There is one (1 <<
                 // _shift) per 170 data blocks, more per 28900, and one more beyond 28900. For
                 // example, block 200 gives 202 with shift 0 and 204 with shift 1.
-                var num = (block/BlockLevel[0] + 1u << (int) (_shift & 31)) + block;
+                var dataBlock = (block/BlockLevel[0] + 1u << _shift) + block;
                 if (block < BlockLevel[0])
                 {
-                    return num;
+                    return dataBlock;
                 }
 
-                num += (block/BlockLevel[1] + 1u << (int) (_shift & 31));
+                dataBlock += (block/BlockLevel[1] + 1u << _shift);
                 if (block < BlockLevel[1])
                 {
-                    return num;
+                    return dataBlock;
                 }
 
-                return num + (1u << _shift);
+                return dataBlock + (1u << _shift);
             }
             catch (Exception)
             {
@@ -222,26 +222,22 @@ namespace Rennetix.STFSPackage
                 return 16777215u;
             }
 
-            uint num3;
+            uint hashBlock;
             try
             {
                 switch (tree)
                 {
                     case TreeLevel.L0:
+                        // For example, with Type0 and block 200: 1 * 171, plus 1 once past 170,
+                        // gives 172.
+                        hashBlock = block/BlockLevel[0]*_spaceBetween[0];
+                        if (block >= BlockLevel[0])
                         {
-                            // For example, with Type0 and block 200: 1 * 171, plus 1 once past
-                            // 170, gives 172.
-                            var num = block/BlockLevel[0]*_spaceBetween[0];
-                            if (block >= BlockLevel[0])
+                            hashBlock += block/BlockLevel[1] + 1u << _shift;
+                            if (block >= BlockLevel[1])
                             {
-                                num += block/BlockLevel[1] + 1u << (int) (_shift & 31);
-                                if (block >= BlockLevel[1])
-                                {
-                                    num += 1u << _shift;
-                                }
+                                hashBlock += 1u << _shift;
                             }
-
-                            num3 = num;
                         }
 
                         break;
@@ -250,22 +246,22 @@ namespace Rennetix.STFSPackage
                         // Below 28900 the single level-1 block sits at _spaceBetween[0].
                         if (block >= BlockLevel[1])
                         {
-                            num3 = SpaceBetween[1]*(block/BlockLevel[1]) + (1u << _shift);
+                            hashBlock = SpaceBetween[1]*(block/BlockLevel[1]) + (1u << _shift);
                         }
                         else
                         {
-                            num3 = _spaceBetween[0];
+                            hashBlock = _spaceBetween[0];
                         }
 
                         break;
 
                     case TreeLevel.L2:
                         // There is only one level-2 block, always at _spaceBetween[1].
-                        num3 = SpaceBetween[1];
+                        hashBlock = SpaceBetween[1];
                         break;
 
                     default:
-                        num3 = 16777215u;
+                        hashBlock = 16777215u;
                         break;
                 }
             }
@@ -274,7 +270,7 @@ namespace Rennetix.STFSPackage
                 throw new Exception("Unknown error occurred");
             }
 
-            return num3;
+            return hashBlock;
         }
 
         /// <summary>
@@ -290,38 +286,35 @@ namespace Rennetix.STFSPackage
                 return 16777215L;
             }
 
-            long num;
+            long offset;
             try
             {
-                var num3 = GenerateHashBlock(block, tree);
-                var num2 = BlockToOffset(num3);
+                offset = BlockToOffset(GenerateHashBlock(block, tree));
                 switch (tree)
                 {
                     case TreeLevel.L0:
                         // Each hash entry is 24 bytes, indexed within its group of 170. For
                         // example, block 200 is entry 30, at +720.
-                        num2 += 24u*(block%BlockLevel[0]);
+                        offset += 24u*(block%BlockLevel[0]);
                         break;
                     
                     case TreeLevel.L1:
                         // The entry index is the level-0 group number, modulo 170.
-                        num2 += 24u*(block/BlockLevel[0]%BlockLevel[0]);
+                        offset += 24u*(block/BlockLevel[0]%BlockLevel[0]);
                         break;
 
                     case TreeLevel.L2:
                         // The entry index is the level-1 group number, modulo 170.
-                        num2 += 24u*(block/BlockLevel[1]%BlockLevel[0]);
+                        offset += 24u*(block/BlockLevel[1]%BlockLevel[0]);
                         break;
                 }
-
-                num = num2;
             }
             catch (Exception)
             {
                 throw new Exception("Unknown error occurred");
             }
 
-            return num;
+            return offset;
         }
 
         /// <summary>
@@ -470,15 +463,15 @@ namespace Rennetix.STFSPackage
             {
                 // Type0 always writes 1 here. Type1 puts Index in bit 1, which is where the
                 // constructor read it.
-                byte num = 1;
+                byte flagByte = 1;
                 if (Type == StructureType.Type1)
                 {
-                    num = (byte) (_blockRecord.Index << 1);
+                    flagByte = (byte) (_blockRecord.Index << 1);
                 }
 
                 // The layout mirrors the read offsets: 3 + 5 + 20 bytes runs from 889 to 917,
                 // where the allocated count starts. The 20 bytes in between come back as zeros.
-                var list = new List<byte> {36, 0, num};
+                var list = new List<byte> {36, 0, flagByte};
                 list.AddRange(_fileTableBlock);
                 list.AddRange(new byte[20]);
                 list.AddRange(IsoFunctions.UInt32ToBytesArray(_totalAllocatedBlockCount));

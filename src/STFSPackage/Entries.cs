@@ -73,20 +73,18 @@ namespace Rennetix.STFSPackage
                 return false;
             try
             {
-                uint queeNewBlocks = IsoFunctions.BlockCountFile(temporaryIo);
+                uint newBlockCount = IsoFunctions.BlockCountFile(temporaryIo);
 
-                var l1 = new List<BlockRecord>(_blocks);
-                var l2 = new List<BlockRecord>();
+                var keptBlocks = new List<BlockRecord>(_blocks);
                 // Removing at i and then decrementing keeps i on the same index, so every record
-                // from queeNewBlocks onward is dropped. With 5 existing blocks and 3 needed, l1
-                // keeps 3. If more are needed than exist, nothing is dropped.
-                for (uint i = queeNewBlocks; i < l1.Count; i++)
+                // from newBlockCount onward is dropped. With 5 existing blocks and 3 needed,
+                // keptBlocks keeps 3. If more are needed than exist, nothing is dropped.
+                for (uint i = newBlockCount; i < keptBlocks.Count; i++)
                 {
-                    l2.Add(l1[(int) i]);
-                    l1.RemoveAt((int) i--);
+                    keptBlocks.RemoveAt((int) i--);
                 }
 
-                bool success = CurrentStfs.WriteEmbeddedFile(ref temporaryIo, l1.ToArray());
+                bool success = CurrentStfs.WriteEmbeddedFile(ref temporaryIo, keptBlocks.ToArray());
                 return success & ClearBlocks();
             }
             catch
