@@ -20,7 +20,7 @@ namespace Rennetix.Algorithms
         }
 
         #endregion
-        #region Propreties
+        #region Properties
 
         public byte[] Key
         {

@@ -599,9 +599,9 @@ namespace Rennetix.GPDPackage
 
                 DateTime xnow = DateTime.Now;
                 xAchievements.Sort(sortbyid);
-                foreach (Achievement Ee in xAchievements)
+                foreach (Achievement achievement in xAchievements)
                 {
-                    if (Ee.UnlockAchievement(xnow, unlockOnline, true))
+                    if (achievement.UnlockAchievement(xnow, unlockOnline, true))
                     {
                         xnow = xnow.AddMinutes(MintesBetween);
                     }
@@ -902,7 +902,7 @@ namespace Rennetix.GPDPackage
         /// </summary>
         /// <param name="value">The value to update to</param>
         /// <returns>Whether or not the action was successful</returns>
-        private bool SetTotalArchieved(uint value)
+        private bool SetTotalAchieved(uint value)
         {
             SettingEntry sEntry = GetSetting(IDs.GCardTitleAchievementsEarned, DataTypes.Int32);
 
@@ -952,13 +952,12 @@ namespace Rennetix.GPDPackage
         /// <summary>
         /// Sorts by date, low to high
         /// </summary>
-        /// <param name="Ee">Item 1</param>
-        /// <param name="Er">Item 2</param>
+        /// <param name="x1">Item 1</param>
+        /// <param name="x2">Item 2</param>
         /// <returns>Whether or not the action was successful</returns>
-        private int SortDate(Achievement Ee, Achievement Er)
+        private int SortDate(Achievement x1, Achievement x2)
         {
-            DateTime temp = Ee.Info.UnlockTime;
-            return temp.CompareTo(Er.Info.UnlockTime);
+            return x1.Info.UnlockTime.CompareTo(x2.Info.UnlockTime);
         }
 
         /// <summary>
@@ -976,14 +975,14 @@ namespace Rennetix.GPDPackage
             return newentry.ToArray();
         }
 
-        private int SortID(Achievement Ee, Achievement Er)
+        private int SortID(Achievement x1, Achievement x2)
         {
-            return Ee.ID.CompareTo(Er.ID);
+            return x1.ID.CompareTo(x2.ID);
         }
 
-        private int sortns(Entry Ee, Entry Er)
+        private int sortns(Entry x1, Entry x2)
         {
-            return Ee.XNameSpace.CompareTo(Er.XNameSpace);
+            return x1.XNameSpace.CompareTo(x2.XNameSpace);
         }
 
         private int GetxSettingsize(Object Data, ref DataTypes Type)
@@ -1044,7 +1043,7 @@ namespace Rennetix.GPDPackage
         /// <returns>Whether or not the action was successful</returns>
         public bool UpdateGS()
         {
-            return SetTotalGS(TotalUnlockedGS()) && SetTotalArchieved(TotalUnlockedAchievements());
+            return SetTotalGS(TotalUnlockedGS()) && SetTotalAchieved(TotalUnlockedAchievements());
         }
 
         #region Sync Stuff

@@ -7,13 +7,13 @@ namespace Rennetix.GPDPackage
         // Fields
         private ulong _LastSyncID;
         private long _LastSyncTime;
-        private ulong _NextSynxID;
+        private ulong _NextSyncID;
 
         // Methods
         public SyncData(ulong nextid, ulong LastID, long LastTime, Entry entry)
             : base(entry)
         {
-            _NextSynxID = nextid;
+            _NextSyncID = nextid;
             _LastSyncID = LastID;
             _LastSyncTime = LastTime;
         }
@@ -24,13 +24,13 @@ namespace Rennetix.GPDPackage
         public SyncData(Entry entry) : base(entry)
         {
             _XIO.IO.Position = Offset;
-            _NextSynxID = _XIO.IO.ReadUInt64();
+            _NextSyncID = _XIO.IO.ReadUInt64();
             _LastSyncID = _XIO.IO.ReadUInt64();
             _LastSyncTime = _XIO.IO.ReadInt64();
 
         }
 
-        public ulong NextSyncID { get { return _NextSynxID; } set { _NextSynxID = value; } }
+        public ulong NextSyncID { get { return _NextSyncID; } set { _NextSyncID = value; } }
         public ulong LastSyncID { get { return _LastSyncID; } set { _LastSyncID = value; } }
         /// <summary>
         /// Stored as a FILETIME; the conversion uses local time in both directions.
@@ -47,7 +47,7 @@ namespace Rennetix.GPDPackage
             {
                 long position = _XIO.IO.Position;
                 _XIO.IO.Position = Offset;
-                _XIO.IO.WriteUInt64(_NextSynxID);
+                _XIO.IO.WriteUInt64(_NextSyncID);
                 _XIO.IO.WriteUInt64(_LastSyncID);
                 _XIO.IO.WriteInt64(_LastSyncTime);
                 _XIO.IO.Flush();

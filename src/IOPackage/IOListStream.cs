@@ -31,7 +31,7 @@ namespace Rennetix.IOPackage
         /// </summary>
         private long XLast;
         private long Xposition; // current position in stream
-        private EndianType xCurrenEndian; // sets the value for the stream endian
+        private EndianType xCurrentEndian; // sets the value for the stream endian
         private List<byte> xData; // the Actual Data class
         private bool xisOpen; // if the stream is open
         private int xlength; // the length in bytes of the stream
@@ -51,7 +51,7 @@ namespace Rennetix.IOPackage
 
             /* Initilizes the stream */
             xData = new List<byte>();
-            xCurrenEndian = Endian;
+            xCurrentEndian = Endian;
             xorigin = 0;
             xisOpen = true;
         }
@@ -65,7 +65,7 @@ namespace Rennetix.IOPackage
 
             // Keeps the caller's list itself, so writes through the stream change that list.
             xData = Data;
-            xCurrenEndian = Endian;
+            xCurrentEndian = Endian;
             xlength = xData.Count;
             xorigin = 0;
             xisOpen = true;
@@ -100,7 +100,7 @@ namespace Rennetix.IOPackage
             }
 
             xData = Data;
-            xCurrenEndian = Endian;
+            xCurrentEndian = Endian;
             xorigin = index;
             Xposition = index;
             xlength = index + count;
@@ -130,7 +130,7 @@ namespace Rennetix.IOPackage
 
         public byte[] ReadBytes(int length)
         {
-            return ReadBytes(length, xCurrenEndian);
+            return ReadBytes(length, xCurrentEndian);
         }
 
         public byte ReadUInt8()
@@ -173,12 +173,12 @@ namespace Rennetix.IOPackage
 
         public ushort ReadUint16()
         {
-            return ReadUint16(xCurrenEndian);
+            return ReadUint16(xCurrentEndian);
         }
 
         public short ReadInt16()
         {
-            return ReadInt16(xCurrenEndian);
+            return ReadInt16(xCurrentEndian);
         }
 
         public int ReadInt24(EndianType Endian)
@@ -198,12 +198,12 @@ namespace Rennetix.IOPackage
 
         public int ReadInt24()
         {
-            return ReadInt24(xCurrenEndian);
+            return ReadInt24(xCurrentEndian);
         }
 
         public uint ReadUInt24()
         {
-            return ReadUInt24(xCurrenEndian);
+            return ReadUInt24(xCurrentEndian);
         }
 
         public int ReadInt32(EndianType Endian)
@@ -218,12 +218,12 @@ namespace Rennetix.IOPackage
 
         public int ReadInt32()
         {
-            return ReadInt32(xCurrenEndian);
+            return ReadInt32(xCurrentEndian);
         }
 
         public uint ReadUInt32()
         {
-            return ReadUInt32(xCurrenEndian);
+            return ReadUInt32(xCurrentEndian);
         }
 
         public long ReadInt64(EndianType Endian)
@@ -238,12 +238,12 @@ namespace Rennetix.IOPackage
 
         public long ReadInt64()
         {
-            return BitConverter.ToInt64(ReadBytes(8, xCurrenEndian), 0);
+            return BitConverter.ToInt64(ReadBytes(8, xCurrentEndian), 0);
         }
 
         public ulong ReadUInt64()
         {
-            return BitConverter.ToUInt64(ReadBytes(8, xCurrenEndian), 0);
+            return BitConverter.ToUInt64(ReadBytes(8, xCurrentEndian), 0);
         }
 
         public DateTime ReadFileTime(EndianType Endian)
@@ -254,7 +254,7 @@ namespace Rennetix.IOPackage
 
         public DateTime ReadFileTime()
         {
-            return DateTime.FromFileTimeUtc((long)ReadUInt64(xCurrenEndian));
+            return DateTime.FromFileTimeUtc((long)ReadUInt64(xCurrentEndian));
         }
 
         public float ReadSingle(EndianType Endian)
@@ -264,7 +264,7 @@ namespace Rennetix.IOPackage
 
         public float ReadSingle()
         {
-            return BitConverter.ToSingle(ReadBytes(4, xCurrenEndian), 0);
+            return BitConverter.ToSingle(ReadBytes(4, xCurrentEndian), 0);
         }
 
         public string ReadString(StringType Stringtype, int Length, EndianType Endian)
@@ -275,7 +275,7 @@ namespace Rennetix.IOPackage
 
         public string ReadString(StringType Stringtype, int Length)
         {
-            return ReadString(Stringtype, Length, xCurrenEndian);
+            return ReadString(Stringtype, Length, xCurrentEndian);
         }
 
 
@@ -502,7 +502,7 @@ namespace Rennetix.IOPackage
 
         public byte[] PeekBytes(int length)
         {
-            return PeekBytes(length, xCurrenEndian);
+            return PeekBytes(length, xCurrentEndian);
         }
 
         public byte PeekUInt8()
@@ -537,12 +537,12 @@ namespace Rennetix.IOPackage
 
         public ushort PeekUint16()
         {
-            return PeekUint16(xCurrenEndian);
+            return PeekUint16(xCurrentEndian);
         }
 
         public short PeekInt16()
         {
-            return PeekInt16(xCurrenEndian);
+            return PeekInt16(xCurrentEndian);
         }
 
         public int PeekInt24(EndianType Endian)
@@ -559,12 +559,12 @@ namespace Rennetix.IOPackage
 
         public int PeekInt24()
         {
-            return PeekInt24(xCurrenEndian);
+            return PeekInt24(xCurrentEndian);
         }
 
         public uint PeekUInt24()
         {
-            return PeekUInt24(xCurrenEndian);
+            return PeekUInt24(xCurrentEndian);
         }
 
         public int PeekInt32(EndianType Endian)
@@ -579,12 +579,12 @@ namespace Rennetix.IOPackage
 
         public int PeekInt32()
         {
-            return PeekInt32(xCurrenEndian);
+            return PeekInt32(xCurrentEndian);
         }
 
         public uint PeekUInt32()
         {
-            return PeekUInt32(xCurrenEndian);
+            return PeekUInt32(xCurrentEndian);
         }
 
         public long PeekInt64(EndianType Endian)
@@ -599,12 +599,12 @@ namespace Rennetix.IOPackage
 
         public long PeekInt64()
         {
-            return BitConverter.ToInt64(PeekBytes(8, xCurrenEndian), 0);
+            return BitConverter.ToInt64(PeekBytes(8, xCurrentEndian), 0);
         }
 
         public ulong PeekUInt64()
         {
-            return BitConverter.ToUInt64(PeekBytes(8, xCurrenEndian), 0);
+            return BitConverter.ToUInt64(PeekBytes(8, xCurrentEndian), 0);
         }
 
         public DateTime PeekFileTime(EndianType Endian)
@@ -614,7 +614,7 @@ namespace Rennetix.IOPackage
 
         public DateTime PeekFileTime()
         {
-            return DateTime.FromFileTimeUtc((long)PeekUInt64(xCurrenEndian));
+            return DateTime.FromFileTimeUtc((long)PeekUInt64(xCurrentEndian));
         }
 
         public float PeekSingle(EndianType Endian)
@@ -624,7 +624,7 @@ namespace Rennetix.IOPackage
 
         public float PeekSingle()
         {
-            return BitConverter.ToSingle(PeekBytes(4, xCurrenEndian), 0);
+            return BitConverter.ToSingle(PeekBytes(4, xCurrentEndian), 0);
         }
 
         public string PeekString(StringType Stringtype, int Length, EndianType Endian)
@@ -634,7 +634,7 @@ namespace Rennetix.IOPackage
 
         public string PeekString(StringType Stringtype, int Length)
         {
-            return PeekString(Stringtype, Length, xCurrenEndian);
+            return PeekString(Stringtype, Length, xCurrentEndian);
         }
 
 
@@ -752,7 +752,7 @@ namespace Rennetix.IOPackage
 
         public void WriteBytes(byte[] buffer)
         {
-            WriteBytes(buffer, 0, xCurrenEndian, (int)Position, buffer.Length);
+            WriteBytes(buffer, 0, xCurrentEndian, (int)Position, buffer.Length);
         }
 
         /// <summary>
@@ -788,12 +788,12 @@ namespace Rennetix.IOPackage
 
         public void WriteInt16(short Value)
         {
-            WriteBytes(BitConverter.GetBytes(Value), xCurrenEndian);
+            WriteBytes(BitConverter.GetBytes(Value), xCurrentEndian);
         }
 
         public void WriteUInt16(ushort Value)
         {
-            WriteBytes(BitConverter.GetBytes(Value), xCurrenEndian);
+            WriteBytes(BitConverter.GetBytes(Value), xCurrentEndian);
         }
 
         public void WriteInt16(short Value, EndianType Endian)
@@ -808,12 +808,12 @@ namespace Rennetix.IOPackage
 
         public void WriteInt24(int Value)
         {
-            WriteInt24(Value, xCurrenEndian);
+            WriteInt24(Value, xCurrentEndian);
         }
 
         public void WriteUInt24(uint Value)
         {
-            WriteInt24((int)Value, xCurrenEndian);
+            WriteInt24((int)Value, xCurrentEndian);
         }
 
         public void WriteInt24(int Value, EndianType Endian)
@@ -832,12 +832,12 @@ namespace Rennetix.IOPackage
 
         public void WriteInt32(int Value)
         {
-            WriteBytes(BitConverter.GetBytes(Value), xCurrenEndian);
+            WriteBytes(BitConverter.GetBytes(Value), xCurrentEndian);
         }
 
         public void WriteUInt32(uint Value)
         {
-            WriteBytes(BitConverter.GetBytes(Value), xCurrenEndian);
+            WriteBytes(BitConverter.GetBytes(Value), xCurrentEndian);
         }
 
         public void WriteInt32(int Value, EndianType Endian)
@@ -852,12 +852,12 @@ namespace Rennetix.IOPackage
 
         public void WriteInt64(long Value)
         {
-            WriteBytes(BitConverter.GetBytes(Value), xCurrenEndian);
+            WriteBytes(BitConverter.GetBytes(Value), xCurrentEndian);
         }
 
         public void WriteUInt64(ulong Value)
         {
-            WriteBytes(BitConverter.GetBytes(Value), xCurrenEndian);
+            WriteBytes(BitConverter.GetBytes(Value), xCurrentEndian);
         }
 
         public void WriteInt64(long Value, EndianType Endian)
@@ -882,7 +882,7 @@ namespace Rennetix.IOPackage
 
         public void WriteSingle(float value)
         {
-            WriteBytes(BitConverter.GetBytes(value), xCurrenEndian);
+            WriteBytes(BitConverter.GetBytes(value), xCurrentEndian);
         }
 
         public void WriteSingle(float value, EndianType Endian)
@@ -892,7 +892,7 @@ namespace Rennetix.IOPackage
 
         public void WriteString(string value, StringType Type)
         {
-            WriteString(value, Type, xCurrenEndian);
+            WriteString(value, Type, xCurrentEndian);
         }
 
         public void WriteString(string value, StringType Type, EndianType Endian)
@@ -978,11 +978,11 @@ namespace Rennetix.IOPackage
         {
             get
             {
-                return xCurrenEndian;
+                return xCurrentEndian;
             }
             set
             {
-                xCurrenEndian = value;
+                xCurrentEndian = value;
             }
         }
 
@@ -1202,7 +1202,7 @@ namespace Rennetix.IOPackage
                 {
                     // Unicode byte order follows CurrentEndian, not an Endian argument passed to
                     // the caller.
-                    if (xCurrenEndian == EndianType.Big)
+                    if (xCurrentEndian == EndianType.Big)
                     {
                         return Encoding.BigEndianUnicode.GetBytes(Value);
                     }
@@ -1242,7 +1242,7 @@ namespace Rennetix.IOPackage
 
                 case StringType.Unicode:
                 {
-                    if (xCurrenEndian == EndianType.Big)
+                    if (xCurrentEndian == EndianType.Big)
                     {
                         return Encoding.BigEndianUnicode.GetString(buffer);
                     }

@@ -27,7 +27,7 @@ namespace Rennetix.STFSPackage
         private readonly uint _dataFileCount;
         private readonly byte _discInSet;
         private readonly byte _discNumber;
-        private readonly ushort _epidsodeNumber;
+        private readonly ushort _episodeNumber;
         private readonly byte _executableType;
         private readonly List<License> _licenseEntry = new List<License>(15);
         private readonly SignatureType _magicType;
@@ -100,7 +100,7 @@ namespace Rennetix.STFSPackage
                 _seriesID = stream.ReadBytes(0x10);
                 _seasonID = stream.ReadBytes(0x10);
                 _seasonNumber = stream.ReadUInt16();
-                _epidsodeNumber = stream.ReadUInt16();
+                _episodeNumber = stream.ReadUInt16();
                 // These 0x28 bytes are neither stored nor written, so Write leaves whatever the
                 // stream already holds there.
                 stream.Position += 0x28;
@@ -178,7 +178,7 @@ namespace Rennetix.STFSPackage
                 stream.WriteBytes(_seriesID);
                 stream.WriteBytes(_seasonID);
                 stream.WriteUInt16(_seasonNumber);
-                stream.WriteUInt16(_epidsodeNumber);
+                stream.WriteUInt16(_episodeNumber);
                 stream.Position += 0x28;
                 stream.WriteBytes(_deviceID);
                 for (int i = 0; i < _displayName.Length; i++)
