@@ -98,7 +98,7 @@ namespace Rennetix.GPDPackage
                 _XIO.IO.Position = position;
                 _XIO.IO.Flush();
 
-                return _XIO.UpdateSync(1, (int)ID, SyncType.Server);
+                return _XIO.UpdateSync((ushort)NameSpaces.Achievement, (int)ID, SyncType.Server);
             }
             catch (Exception)
             {

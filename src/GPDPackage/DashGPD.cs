@@ -76,7 +76,7 @@ namespace Rennetix.GPDPackage
                     if (_dataoffset == -1) return false;
 
 
-                    Entry NextEntry = new Entry(0x0004, xTitle.TitleID, (uint)_dataoffset, (uint)sizeneeded, this);
+                    Entry NextEntry = new Entry((ushort)NameSpaces.Title, xTitle.TitleID, (uint)_dataoffset, (uint)sizeneeded, this);
 
                     // Entry offsets are relative to the data area, so the header size is added to
                     // reach the absolute position.
@@ -109,8 +109,8 @@ namespace Rennetix.GPDPackage
                         xSetting.vars.Data = count;
                         xSetting.Update(SyncType.Locale);
                     }
-                    // Uses the same 4 as the entry created above and as Title.Update.
-                    this.UpdateSync(4, xTitle.TitleID, SyncType.Server);
+                    // Uses the same namespace as the entry created above and as Title.Update.
+                    this.UpdateSync((ushort)NameSpaces.Title, xTitle.TitleID, SyncType.Server);
                     return UpdateXDBF();
                 }
                 return false;

@@ -189,9 +189,9 @@ namespace Rennetix.GPDPackage
                 IO.Flush();
 
                 //entry crap
-                xSettings.Add(new SettingEntry(new Entry(3, (ulong)ID, (uint)Offset, (uint)Size, this)));
+                xSettings.Add(new SettingEntry(new Entry((ushort)NameSpaces.Settings, (ulong)ID, (uint)Offset, (uint)Size, this)));
                 if (xSync != SyncType.None)
-                    UpdateSync(3, (int)ID, xSync);
+                    UpdateSync((ushort)NameSpaces.Settings, (int)ID, xSync);
 
                 return UpdateXDBF(IsErase);
             }
@@ -246,7 +246,7 @@ namespace Rennetix.GPDPackage
                 IO.Position = offset + HeaderSize;
                 IO.WriteBytes(ImageData);
                 IO.Flush();
-                ImageEntry Image = new ImageEntry(new Entry(2, ID, (uint)offset, (UInt32)ImageData.Length, this));
+                ImageEntry Image = new ImageEntry(new Entry((ushort)NameSpaces.Image, ID, (uint)offset, (UInt32)ImageData.Length, this));
                 if (!Image.Isvalid()) return false;
                 ImageList.Add(Image);
                 return UpdateXDBF();
@@ -266,7 +266,7 @@ namespace Rennetix.GPDPackage
         {
             try
             {
-                if (imageid == 32768) return false;
+                if (imageid == (uint)IDs.TitleInformation) return false;
                 int Index = GetImageIndex(imageid);
                 xFreeSpaceEntries.Add(new FreeSpaceEntry(ImageList[Index]));
                 ImageList.RemoveAt(Index);
@@ -298,7 +298,7 @@ namespace Rennetix.GPDPackage
                 }
                 foreach (SyncList xSync in Synclist)
                 {
-                    if (xSync.XNameSpace == 3)
+                    if (xSync.XNameSpace == (ushort)NameSpaces.Settings)
                     {
                         for (int i = 0; i <= xSync.XSyncList.Count - 1; i++)
                         {
@@ -422,7 +422,7 @@ namespace Rennetix.GPDPackage
         /// <returns>The titleimage</returns>
         public Image GetTitleImage()
         {
-            return GetImage((UInt32)0x8000);
+            return GetImage((ulong)IDs.TitleInformation);
         }
 
         /// <summary>
@@ -623,7 +623,7 @@ namespace Rennetix.GPDPackage
             for (int i = 0; i <= ImageList.Count - 1; i++)
             {
                 if (i > ImageList.Count - 1) break;
-                if (ImageList[i].ID != 0x8000)
+                if (ImageList[i].ID != (ulong)IDs.TitleInformation)
                 {
                     xFreeSpaceEntries.Add(new FreeSpaceEntry(ImageList[i]));
                     ImageList.RemoveAt(i);
@@ -632,7 +632,7 @@ namespace Rennetix.GPDPackage
             }
             for (int i = 0; i <= SyncDataList.Count - 1; i++)
             {
-                if (SyncDataList[i].XNameSpace == 1 || SyncDataList[i].XNameSpace == 3)
+                if (SyncDataList[i].XNameSpace == (ushort)NameSpaces.Achievement || SyncDataList[i].XNameSpace == (ushort)NameSpaces.Settings)
                 {
                     SyncDataList[i].LastSyncID = 0;
                     SyncDataList[i].NextSyncID = 1;
@@ -658,8 +658,8 @@ namespace Rennetix.GPDPackage
             for (int i = 0; i <= Synclist.Count - 1; i++)
             {
                 if (i > Synclist.Count - 1) break;
-                if (Synclist[i].XNameSpace == 1) {Synclist[i].XSyncList.Reverse(); Synclist[i].Update();}
-                else if (Synclist[i]._Namespace == 3)
+                if (Synclist[i].XNameSpace == (ushort)NameSpaces.Achievement) {Synclist[i].XSyncList.Reverse(); Synclist[i].Update();}
+                else if (Synclist[i]._Namespace == (ushort)NameSpaces.Settings)
                 {
                     xFreeSpaceEntries.Add(new FreeSpaceEntry(Synclist[i]));
                     Synclist.RemoveAt(i);
@@ -786,9 +786,9 @@ namespace Rennetix.GPDPackage
 
 
             foreach (SyncList xSyncList in Synclist)
-            { if (xSyncList.XNameSpace == 1) { xEntry.Add(xSyncList); break; } }
+            { if (xSyncList.XNameSpace == (ushort)NameSpaces.Achievement) { xEntry.Add(xSyncList); break; } }
             foreach (SyncData xSyncData in SyncDataList)
-            { if (xSyncData.XNameSpace == 1) { xEntry.Add(xSyncData); break; } }
+            { if (xSyncData.XNameSpace == (ushort)NameSpaces.Achievement) { xEntry.Add(xSyncData); break; } }
 
             if (EraseMode == false)
                 xEntry.AddRange(SortID(xAchievements.ToArray()));
@@ -799,15 +799,15 @@ namespace Rennetix.GPDPackage
 
             xEntry.AddRange(SortID(xSettings.ToArray()));
             foreach (SyncList xSyncList in Synclist)
-            { if (xSyncList.XNameSpace == 3) { xEntry.Add(xSyncList); break; } }
+            { if (xSyncList.XNameSpace == (ushort)NameSpaces.Settings) { xEntry.Add(xSyncList); break; } }
             foreach (SyncData xSyncData in SyncDataList)
-            { if (xSyncData.XNameSpace == 3) { xEntry.Add(xSyncData); break; } }
+            { if (xSyncData.XNameSpace == (ushort)NameSpaces.Settings) { xEntry.Add(xSyncData); break; } }
 
             xEntry.AddRange(SortID(GPDStorage.ToArray()));
             foreach (SyncList xSyncList in Synclist)
-            { if (xSyncList.XNameSpace == 4) { xEntry.Add(xSyncList); break; } }
+            { if (xSyncList.XNameSpace == (ushort)NameSpaces.Title) { xEntry.Add(xSyncList); break; } }
             foreach (SyncData xSyncData in SyncDataList)
-            { if (xSyncData.XNameSpace == 4) { xEntry.Add(xSyncData); break; } }
+            { if (xSyncData.XNameSpace == (ushort)NameSpaces.Title) { xEntry.Add(xSyncData); break; } }
 
             xEntry.AddRange(SortID(xStrings.ToArray()));
 
@@ -826,12 +826,12 @@ namespace Rennetix.GPDPackage
                 {
                     case NameSpaces.Achievement: //achievement
                         {
-                            if (Entry.ID == 0x200000000)
+                            if (Entry.ID == (ulong)IDs.SyncData)
                             {
                                 SyncDataList.Add(new SyncData(Entry));
                                 if (xAchievements.Count == 0) IsErase = true;
                             }
-                            else if (Entry.ID == 4294967296)
+                            else if (Entry.ID == (ulong)IDs.SyncList)
                             {
                                 Synclist.Add(new SyncList(Entry));
                             }
@@ -848,11 +848,11 @@ namespace Rennetix.GPDPackage
                         }
                     case NameSpaces.Settings: //settings
                         {
-                            if (Entry.ID == 0x200000000)
+                            if (Entry.ID == (ulong)IDs.SyncData)
                             {
                                 SyncDataList.Add(new SyncData(Entry));
                             }
-                            else if (Entry.ID == 4294967296)
+                            else if (Entry.ID == (ulong)IDs.SyncList)
                             {
                                 Synclist.Add(new SyncList(Entry));
                             }
@@ -864,11 +864,11 @@ namespace Rennetix.GPDPackage
                         }
                     case NameSpaces.Title:
                         {
-                            if (Entry.ID == 0x200000000)
+                            if (Entry.ID == (ulong)IDs.SyncData)
                             {
                                 SyncDataList.Add(new SyncData(Entry));
                             }
-                            else if (Entry.ID == 4294967296)
+                            else if (Entry.ID == (ulong)IDs.SyncList)
                             {
                                 Synclist.Add(new SyncList(Entry));
                             }
@@ -1083,7 +1083,7 @@ namespace Rennetix.GPDPackage
                 if (synclistdex == -1)
                 {
                     int Size = 0;
-                    if (NS != 1)
+                    if (NS != (ushort)NameSpaces.Achievement)
                     {
                         Size = 16;
                     }
@@ -1097,8 +1097,8 @@ namespace Rennetix.GPDPackage
                     // The list's bytes are taken now, so the sync data cannot be given the same offset.
                     IO.Position = offset + HeaderSize;
                     IO.WriteBytes(new byte[Size]);
-                    NewSyncList = new SyncList(new List<SyncList.Vars>(), new Entry(NS, 4294967296, (uint)offset, (uint)Size, this));
-                    if (NS == 1)
+                    NewSyncList = new SyncList(new List<SyncList.Vars>(), new Entry(NS, (ulong)IDs.SyncList, (uint)offset, (uint)Size, this));
+                    if (NS == (ushort)NameSpaces.Achievement)
                     {
                         for (int i = 0; i <= xAchievements.Count - 1; i++)
                         {
@@ -1113,8 +1113,8 @@ namespace Rennetix.GPDPackage
                     int offset = AllocateData(24);
                     if (offset == -1) return false;
 
-                    NewSyncData = new SyncData(1, 0, 0, new Entry(NS, 0x200000000, (uint)offset, 24, this));
-                    if (NS == 1)
+                    NewSyncData = new SyncData(1, 0, 0, new Entry(NS, (ulong)IDs.SyncData, (uint)offset, 24, this));
+                    if (NS == (ushort)NameSpaces.Achievement)
                     {
                         NewSyncData.LastSyncID = 0;
                         NewSyncData.NextSyncID = Convert.ToUInt64(xAchievements.Count + 1);

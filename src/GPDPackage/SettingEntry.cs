@@ -164,7 +164,7 @@ namespace Rennetix.GPDPackage
 
                 // Settings sync under 3 and titles under 4. SyncType.None skips the sync record
                 // but still rewrites the table.
-                if (type != SyncType.None) { return _XIO.UpdateSync(3, (int)ID, type)&& _XIO.UpdateXDBF(); }
+                if (type != SyncType.None) { return _XIO.UpdateSync((ushort)NameSpaces.Settings, (int)ID, type)&& _XIO.UpdateXDBF(); }
                 else { return _XIO.UpdateXDBF(); }
             }
             catch (Exception)

@@ -108,7 +108,7 @@ namespace Rennetix.GPDPackage
 
                 // Queues a sync record for the title under 4; the entry table is not rewritten
                 // here.
-                return _XIO.UpdateSync(4, (int)ID, SyncType.Server);
+                return _XIO.UpdateSync((ushort)NameSpaces.Title, (int)ID, SyncType.Server);
             }
             catch (Exception)
             {
