@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using Rennetix.Functions;
-using IsoFunctions = Rennetix.Functions.IsoFunctions;
 
 namespace Rennetix.IOPackage {
 

@@ -1,5 +1,3 @@
-using System.Diagnostics.CodeAnalysis;
-
 namespace Rennetix.STFSPackage
 {
     /// <summary>Used to identify the hierarchy level in a hash table.</summary>
